@@ -1,0 +1,24 @@
+namespace Obstacles
+{
+	public enum ObstacleTypeEnum
+	{
+		Cube,
+		Circle,
+		Heart,
+		Hexagon,
+		Triangle,
+		Apple,
+		Cross,
+		Star,
+		Bomb,
+		Arrows,
+		ArrowFire,
+		ArrowElectro,
+		Skull,
+		Wall,
+		/// <summary>
+		/// LENGTH equals 14, the count of obstacle types; keep it last.
+		/// </summary>
+		LENGTH
+	}
+}
