@@ -89,7 +89,7 @@ public class ComboCounter : MonoBehaviour {
 
     private void ArrowHitListener(ArrowScript a, ObstacleTypeEnum obstacleType) {
         // Only a default arrow hitting a LENGTH obstacle breaks the combo.
-        if (obstacleType == ObstacleTypeEnum.LENGTH && a.ArrowType == ArrowTypeEnum.DEFAULT) {
+        if (obstacleType == ObstacleTypeEnum.LENGTH && a.ArrowType == ArrowTypeEnum.Normal) {
             Combo = 0;
         }
     }

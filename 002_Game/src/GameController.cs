@@ -173,7 +173,7 @@ using UnityEngine.UI;
                 OnLevelEndEvent?.Invoke(true);
 
                 // The level-done sound plays only when no powerup was unlocked on this level.
-                if (LevelController.Instance.IsNowUnlockedPowerUp == PowerUpsEnum.NONE) {
+                if (LevelController.Instance.IsNowUnlockedPowerUp == Powerups.PowerupEnumType.None) {
                     GuiSoundManager.Instance.PlaySound(GuiSoundTypeEnum.LevelDone);
                 }
                 

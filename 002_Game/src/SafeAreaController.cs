@@ -289,7 +289,15 @@ public class SafeAreaController : MonoBehaviour
     }
 
     private void Awake()
-    { 
+    {
+        if (PluginManager.IsPluginManagerReady)
+        {
+            Init();
+        }
+        else
+        {
+            PluginManager.PluginManagerIsReadyEvent += Init;
+        }
     }
     
 	private void Init() {

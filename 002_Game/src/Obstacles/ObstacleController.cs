@@ -3,12 +3,6 @@ using UnityEngine.Events;
 using System.Collections.Generic;
 
 namespace Obstacles {
-    public enum ObstacleTypeEnum {
-        Big,
-        Wall,
-        Bubble
-    }
-
     /// <summary>
     /// Singleton that pools obstacles, spawns waves along one grid row, moves them each frame and
     /// decides when a level is cleared or lost.
@@ -283,9 +277,9 @@ namespace Obstacles {
         public BigObstacleScript GetUnusedBigObstacle() {
             List<BigObstacleScript> tempUnused = new List<BigObstacleScript>();
             foreach (var bigObstacle in bigObstacles) {
-                // Big obstacles are not taken out of a list; a NotSpawned state marks them as
+                // Big obstacles are not taken out of a list; an Unused state marks them as
                 // free, and one is picked at random.
-                if (bigObstacle.ObstacleState == ObstacleStateEnum.NotSpawned) {
+                if (bigObstacle.ObstacleState == ObstacleStateEnum.Unused) {
                     tempUnused.Add(bigObstacle);
                 }
             }

@@ -1,4 +1,4 @@
-using Audio;
+using Animations;
 using Game.Arrows;
 using Game.LevelController;
 using Powerups;

@@ -16,8 +16,10 @@ namespace Obstacles
 		ArrowElectro,
 		Skull,
 		Wall,
+		HorixontalMove,
+		BigHorixontalMove,
 		/// <summary>
-		/// LENGTH equals 14, the count of obstacle types; keep it last.
+		/// LENGTH equals 16, the count of obstacle types; keep it last.
 		/// </summary>
 		LENGTH
 	}

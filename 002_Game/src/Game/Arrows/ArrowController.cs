@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Game.Sound;
+using Sound;
 using UnityEngine;
 
 namespace Game.Arrows

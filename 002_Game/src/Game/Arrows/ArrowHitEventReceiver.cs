@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Game.LevelController;
-using Game.Obstacles;
+using Obstacles;
 using UnityEngine;
 using UnityEngine.Events;
 

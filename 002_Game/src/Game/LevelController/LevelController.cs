@@ -1,5 +1,5 @@
 using System;
-using Game.Obstacles;
+using Obstacles;
 using UnityEngine;
 
 namespace Game.LevelController

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Game.Obstacles;
+using Obstacles;
 using UnityEngine;
 
 namespace Game.LevelController

@@ -1,5 +1,5 @@
-using Game.Obstacles;
-using Game.Powerups;
+using Obstacles;
+using Powerups;
 using UnityEngine;
 
 namespace Game.LevelController

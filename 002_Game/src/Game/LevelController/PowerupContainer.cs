@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Game.Obstacles;
-using Game.Powerups;
+using Obstacles;
+using Powerups;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
