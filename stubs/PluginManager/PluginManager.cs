@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public enum PMGameState {
@@ -81,8 +82,13 @@ public static class PluginManager {
         }
     }
 
+    /// <summary>
+    /// An interstitial uses up any cached ad, the variant's own first.
+    /// </summary>
     public static void ShowCachedAdWithVariant(string variant) {
-        if (cachedVariants.Remove(variant)) {
+        string cached = cachedVariants.Contains(variant) ? variant : cachedVariants.FirstOrDefault();
+        if (cached != null) {
+            cachedVariants.Remove(cached);
             Log("interstitial shown: " + variant);
             EndOfAdEvent?.Invoke();
         }

@@ -165,7 +165,7 @@ namespace Bindings
                 return;
             }
 
-            Debug.LogError("TryShowInterstitialOnGameEnd " + (menuAdsCounter + 1) + " interval: " + remoteParam);
+            Debug.LogError("TryShowInterstitialOnMenu " + (menuAdsCounter + 1) + " interval: " + remoteParam);
 
             // Shows an ad on every Nth call. With an interval of 3, calls 3, 6 and so on show it.
             // The counter resets so it never grows without bound.

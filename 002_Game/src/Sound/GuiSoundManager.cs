@@ -125,7 +125,7 @@ namespace Sound {
 
 		public bool IsPlaying(GuiSoundTypeEnum sound) {
 
-			if (sound == GuiSoundTypeEnum.MUSIC)
+			if (sound == GuiSoundTypeEnum.Music)
 				return musicAudioSource.isPlaying;
 
 			for (int i = 0; i < audioSourcesCount; i++) {
