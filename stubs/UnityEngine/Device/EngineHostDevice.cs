@@ -6,6 +6,7 @@ namespace UnityEngine {
             QualitySettings.Reset();
             SystemInfo.modelOverride = SystemInfo.nameOverride = null;
             SystemInfo.memoryOverride = null;
+            EventSystems.EventSystem.current = null;
         }
 
         /// <summary>Sets what SystemInfo reports; null keeps the current value.</summary>
