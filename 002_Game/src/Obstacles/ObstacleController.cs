@@ -318,6 +318,9 @@ namespace Obstacles {
         private void ReleaseAllObstacle() {
             // Goes backwards so RemoveAt does not shift elements that are still to be visited.
             for (int i = itemsOnGame.Count - 1; i >= 0; i--) {
+                // A reset also releases the obstacles hooked on an arrow that this one holds, so
+                // the list can shrink below i.
+                if (i >= itemsOnGame.Count) continue;
                 var obst = itemsOnGame[i];
                 itemsOnGame.RemoveAt(i);
                 obst.ResetObstacle();
