@@ -1,0 +1,647 @@
+// Jobs 1-19: the game as a player meets it, in the scene example/ builds, driven by frames and input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Bow;
+using Game.Arrows;
+using Game.LevelController;
+using Obstacles;
+using Kind = Obstacles.ObstacleTypeEnum;
+using State = Obstacles.ObstacleStateEnum;
+using Quality;
+using Sound;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Sdk = TapjoyUnity.Internal.UnityCompat.UnityDependency;
+
+public class GameJobTests : GameTest {
+
+    static float Angle(Vector3 a, Vector3 b) {
+        a = a.normalized; b = b.normalized;
+        return (float)(Math.Acos(Math.Clamp(a.x * b.x + a.y * b.y + a.z * b.z, -1f, 1f)) * 180 / Math.PI);
+    }
+
+    [Fact]
+    public void Job01_GameFlow_PlayEscapeLossRestartAndCloseMoveStatesAndPanels() {
+        LoadGame();
+        Frames(30);
+        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Assert.True(Shown("MenuPanel") && !Shown("GameplayPanel") && !Shown("RescuePanel"));
+        Click("Play");
+        Frames(60);
+        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+        Assert.True(Shown("GameplayPanel") && !Shown("MenuPanel"));
+        Assert.False(Named("Play").GetComponent<Button>().interactable);
+
+        EngineHost.KeyDown(KeyCode.Escape);
+        Frames(1);
+        EngineHost.KeyUp(KeyCode.Escape);
+        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Frames(60);
+        Assert.True(Shown("MenuPanel") && !Shown("GameplayPanel"));
+
+        Click("Play");
+        Tap();
+        Levels.CurrentLevelParams.obstacleSpeed = 8;
+        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "loss");
+        Frames(60);
+        Assert.True(Shown("RescuePanel") && !Shown("GameplayPanel"));
+        Click("Restart");
+        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+        Assert.Empty(OnField());
+        Tap();
+        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "second loss");
+        Click("Close");
+        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Frames(60);
+        Assert.True(Shown("MenuPanel") && !Shown("RescuePanel"));
+    }
+
+    [Fact]
+    public void Job02_LevelsAndProgress_ClearedLevelFillsTheBarIsSavedAndReadBackOnTheNextRun() {
+        string prefs = SettingFile("GAME_PREFS_FILE");
+        LoadGame();
+        Assert.Equal("1", Find<Text>("LevelTitle").text);
+        var progress = new List<float>();
+        Levels.OnLevelProgressEvent += progress.Add;
+        Click("Play");
+        Assert.Equal(("1", "2", 0f), (Find<Text>("Level").text, Find<Text>("NextLevel").text, Find<Image>("Progress").fillAmount));
+        Tap();
+        ClearLevel();
+        Assert.Equal(new[] { 1 / 3f, 2 / 3f, 1f }, progress);
+        Assert.InRange(Find<Image>("Progress").fillAmount, 0.9f, 1f);
+        Assert.Equal((GameState.MENU, 1, "2"), (Game.CurrentGameState, Levels.CurrentLevel, Find<Text>("LevelTitle").text));
+        Assert.Contains("LevelIndexData=1", File.ReadAllLines(prefs));
+
+        NewRun();
+        LoadGame();
+        Assert.Equal((1, "2"), (Levels.CurrentLevel, Find<Text>("LevelTitle").text));
+        Click("Play");
+        Assert.Equal(("2", "3"), (Find<Text>("Level").text, Find<Text>("NextLevel").text));
+    }
+
+    [Fact]
+    public void Job04_Obstacles_GlideInOnTheGridFallBounceWarnAndEndTheLevelAfterTheLastOne() {
+        LoadGame();
+        Click("Play");
+        Tap();
+        Waves(new[] { Kind.Cube, Kind.HorixontalMove }, new[] { Kind.Heart });
+        RunUntil(() => OnField().Length == 2, 120, "first wave");
+        var wave = OnField();
+        float[] columns = { -3.5f, -2.1f, -0.7f, 0.7f, 2.1f, 3.5f };
+        Assert.All(wave, o => Assert.Equal(State.WaitingForShow, o.ObstacleState));
+        Assert.All(wave, o => Assert.Contains(columns, c => Math.Abs(c - o.Trans.position.x) < 0.01f));
+        Assert.NotEqual(wave[0].Trans.position.x, wave[1].Trans.position.x);
+        Assert.All(wave, o => Assert.False(o.GetComponent<Collider>().enabled));
+        RunUntil(() => wave.All(o => o.ObstacleState == State.Spawned), 120, "glide end");
+        Assert.All(wave, o => Assert.True(o.GetComponent<Collider>().enabled));
+        Assert.All(wave, o => Assert.InRange(o.Trans.position.y, 7.4f, 7.5f));
+        var cube = wave.Single(o => o.ObstacleType == Kind.Cube);
+        var mover = wave.Single(o => o.ObstacleType == Kind.HorixontalMove);
+        float y = cube.Trans.position.y;
+        Frames(60);
+        Assert.Equal(y - 1.2f, cube.Trans.position.y, 1);
+
+        var xs = new List<float>();
+        for (int i = 0; i < 300; i++) { Frames(1); xs.Add(mover.Trans.position.x); }
+        Assert.All(xs, x => Assert.InRange(x, -3.55f, 3.55f));
+        Assert.True(Enumerable.Range(1, 298).Any(i => (xs[i] - xs[i - 1]) * (xs[i + 1] - xs[i]) < 0), "the mover never turned");
+
+        Levels.CurrentLevelParams.obstacleSpeed = 3;
+        var red = RedIndicator.Instance;
+        RunUntil(() => red.IsShowed, 600, "red glow");
+        Assert.Contains(OnField(), o => o.Trans.position.y <= -2.5f);
+        Frames(20);
+        Assert.True(red.GetComponent<SpriteRenderer>().color.a > 0.1f);
+
+        float lastDestroyed = 0, levelEnded = 0;
+        ObstacleScript.DestroyedObstacleEvent += o => lastDestroyed = Time.time;
+        Game.OnGameStateChangedEvent += (from, to, args) => levelEnded = Time.time;
+        RunUntil(() => OnField().Length == 3, 300, "second wave");
+        foreach (var o in OnField()) Hit(o);
+        RunUntil(() => Game.CurrentGameState == GameState.MENU, 300, "level end");
+        Assert.Equal(1.5f, levelEnded - lastDestroyed, 1);
+        Assert.False(red.IsShowed);
+    }
+
+    [Fact]
+    public void Job05_BowAimingAndShooting_TutorialShootsTensionFromDragShotFromTwentyPercentAimAndFingerLines() {
+        LoadGame();
+        Click("Play");
+        var bow = BowController.Instance;
+        Frames(30);
+        Assert.True(BowTutorialAnim.IsTutorialAnim);
+        Assert.Equal(Vector3.one, bow.bowAnim.transform.localScale);
+        RunUntil(() => Arrows(ArrowStateEnum.Shoted).Length > 0, 600, "tutorial shot");
+        Tap();
+        Assert.False(BowTutorialAnim.IsTutorialAnim);
+        Frames(120);
+
+        Drag(BowAt, BowAt - new Vector3(0, 0.25f, 0));
+        Assert.Empty(Arrows(ArrowStateEnum.Shoted));
+        Assert.Empty(Arrows(ArrowStateEnum.Loaded));
+
+        var aim = bow.bowLine.GetComponent<LineRenderer>();
+        Vector3 pull = BowAt + new Vector3(1, -1.5f, 0);
+        EngineHost.PointerDown(Pixel(BowAt));
+        Frames(1);
+        Assert.Single(Arrows(ArrowStateEnum.Loaded));
+        EngineHost.PointerMove(Pixel(pull));
+        Frames(70);
+        Assert.True(aim.enabled);
+        Assert.Equal(7f, aim.GetPosition(2).y, 2);
+        Assert.InRange(bow.GetComponentInChildren<SkinnedMeshRenderer>().GetBlendShapeWeight(0), 60f, 100f);
+        Vector3 dir = (BowAt + new Vector3(0, 0.1f, 0) - pull).normalized;
+        Assert.True(Angle(bow.transform.up, dir) < 1, "bow aims away from the drag");
+        EngineHost.PointerUp();
+        Frames(1);
+        var arrow = Arrows(ArrowStateEnum.Shoted).Single();
+        Vector3 from = arrow.Trans.position;
+        Frames(12);
+        Assert.True(Angle(arrow.Trans.position - from, dir) < 1, "arrow flies where the bow aims");
+        Assert.Equal(15 * 12 / 60f, Vector3.Distance(from, arrow.Trans.position), 1);
+        Frames(30);
+        Assert.False(aim.enabled);
+
+        var finger = bow.fingerLine.GetComponent<LineRenderer>();
+        Assert.False(finger.enabled);
+        bow.ShowFingerLine(true);
+        EngineHost.PointerDown(Pixel(BowAt));
+        Frames(1);
+        EngineHost.PointerMove(Pixel(pull));
+        Frames(5);
+        Assert.True(finger.enabled);
+        AssertNear(new Vector3(pull.x, pull.y, -5), finger.GetPosition(3), 0.01f);
+        EngineHost.PointerUp();
+        Frames(120);
+        Assert.False(finger.enabled);
+
+        Click("Back");
+        Frames(30);
+        Assert.Equal(Vector3.zero, bow.bowAnim.transform.localScale);
+    }
+
+    [Fact]
+    public void Job03_LevelTuningCalls_Level100ValuesFromStepsAndStepsBackFromLevel100() {
+        LoadGame();
+        var target = Get<LevelParamsConfig>(Levels, "paramsForLevel100");
+        target.levelTime = 306;
+        target.spawnObstaclesPerRow = new Vector2(21, 51);
+        Set(Levels, "paramsForLevel100", target);
+        Levels.GenerateParamsPerLevel();
+        var steps = Get<LevelParamsConfig>(Levels, "paramsPerLevel");
+        Assert.Equal(new[] { 3f, 0.08f, -0.02f, 0.2f, 0.5f, 0.015f },
+            new[] { steps.levelTime, steps.obstacleMoveSpeed, steps.spawnRatioDist, steps.spawnObstaclesPerRow.x, steps.spawnObstaclesPerRow.y, steps.powerupProbability }.Select(v => (float)Math.Round(v, 4)));
+        Set(Levels, "paramsForLevel100", new LevelParamsConfig());
+        Levels.GenerateParamsForLevel100();
+        var back = Get<LevelParamsConfig>(Levels, "paramsForLevel100");
+        Assert.Equal(new[] { 306f, 9.2f, 0f, 21f, 51f, 1.6f },
+            new[] { back.levelTime, back.obstacleMoveSpeed, back.spawnRatioDist, back.spawnObstaclesPerRow.x, back.spawnObstaclesPerRow.y, back.powerupProbability }.Select(v => (float)Math.Round(v, 3)));
+        Levels.TestLevel(1);
+        Assert.Equal(9f, Levels.CurrentLevelParams.levelTime, 3);
+    }
+
+    [Fact]
+    public void Job09_SoundAndMusic_MusicLoopsButtonsClickSwitchesAreSavedAndRestored() {
+        string prefs = SettingFile("GAME_PREFS_FILE");
+        LoadGame();
+        var sound = GuiSoundManager.Instance;
+        var sources = sound.GetComponentsInChildren<AudioSource>();
+        var music = sources[0];
+        Assert.True(music.isPlaying && music.loop && music.clip.name == "Music");
+        bool Playing(params string[] clips) => sources.Any(c => c.isPlaying && c != music && clips.Contains(c.clip.name));
+        Click("Quality");
+        Assert.True(Playing("ButtonDown3"));
+        sound.PlayRandomSound(GuiSoundTypeEnum.ArrowShot1, GuiSoundTypeEnum.ArrowShot2);
+        Assert.True(Playing("ArrowShot1", "ArrowShot2"));
+        Assert.Equal(2, sources.Count(c => c.isPlaying && c != music));
+
+        Click("Sound");
+        Click("Music");
+        Assert.False(music.isPlaying);
+        Assert.True(Find<Text>("SoundOff").gameObject.activeSelf && !Find<Text>("SoundOn").gameObject.activeSelf);
+        Frames(60);
+        Click("Quality");
+        Assert.DoesNotContain(sources, c => c.isPlaying);
+        Assert.Contains("GuiSoundState=0", File.ReadAllLines(prefs));
+        Assert.Contains("GuiMusicState=0", File.ReadAllLines(prefs));
+
+        NewRun();
+        LoadGame();
+        sound = GuiSoundManager.Instance;
+        music = sound.GetComponentsInChildren<AudioSource>()[0];
+        Assert.False(music.isPlaying);
+        Assert.True(Find<Text>("SoundOff").gameObject.activeSelf);
+        Click("Music");
+        Click("Sound");
+        Assert.True(music.isPlaying && Find<Text>("SoundOn").gameObject.activeSelf);
+        Assert.False(sound.IsPlaying(GuiSoundTypeEnum.ButtonDown3));
+        Click("Quality");
+        Assert.True(sound.IsPlaying(GuiSoundTypeEnum.ButtonDown3));
+    }
+
+    [Fact]
+    public void Job10_ColourPalettes_PaletteChangesEveryFiveLevelsWithATweenObstaclesAndUiFollow() {
+        LoadGameAt(4);
+        Frames(1);
+        var manager = GameColor.ColorManager.Instance;
+        var palettes = Get<List<GameColor.ColorParams>>(manager, "colors");
+        var background = Get<List<Material>>(manager, "backgroundMaterials")[0];
+        var title = Find<Text>("LevelTitle");
+        Color Opaque(Color c) => new Color(c.r, c.g, c.b, 1);
+        Assert.Equal(Opaque(palettes[0].background), Opaque(background.color));
+        Assert.Equal(Opaque(palettes[0].obstacleColors[0]), Opaque(title.color));
+
+        Game.TestNextLevel();
+        Waves(new[] { Kind.Cube, Kind.Heart, Kind.Triangle, Kind.Cross, Kind.Apple, Kind.Circle });
+        Frames(45);
+        Assert.NotEqual(Opaque(palettes[0].background), Opaque(background.color));
+        Assert.NotEqual(Opaque(palettes[1].background), Opaque(background.color));
+        Frames(60);
+        Assert.Equal(Opaque(palettes[1].background), Opaque(background.color));
+        Assert.Equal(palettes[1].backgroundBottom, background.GetColor("_ColorFog"));
+        Assert.Equal(Opaque(palettes[1].obstacleColors[0]), Opaque(title.color));
+        Assert.Equal(Opaque(palettes[1].obstacleColors[0]), Opaque(Find<Image>("Progress").color));
+        var colours = OnField().Select(o => o.GetComponentInChildren<Renderer>().material.color).ToList();
+        Assert.Equal(6, colours.Distinct().Count());
+        Assert.All(colours, c => Assert.Contains(c, palettes[1].obstacleColors));
+
+        Assert.Equal(2, manager.ApplyColorIndex(-1));
+        Assert.Equal(Opaque(palettes[2].background), Opaque(background.color));
+        Assert.Equal(0, manager.ApplyColorIndex(3));
+        Assert.Equal(Opaque(palettes[0].background), Opaque(background.color));
+    }
+
+    [Fact]
+    public void Job11_QualityLevel_DefaultFromMemoryButtonStepsDownWithWrapObjectsAndParticlesFollow() {
+        EngineHost.SetDevice(name: "Tablet", memoryMb: 1500);
+        LoadGame();
+        var title = Find<Text>("QualityName");
+        Assert.Equal(("MEDIUM", 1, 60), (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate));
+        var fancy = new GameObject("Fancy").AddComponent<QualityObjectActivator>();
+        fancy.objectSettings[0].enableStatusOnAndroid = false;
+        var effects = new GameObject("Effects");
+        var sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
+        sparks.transform.SetParent(effects.transform, false);
+        var main = sparks.main;
+        main.maxParticles = 300;
+        effects.AddComponent<QualityParticlesLimiter>().particlesSettings = new[] {
+            new QualityParticlesLimiter.ParticlesSettings { maxParticles = 0 }, new QualityParticlesLimiter.ParticlesSettings { maxParticles = 50, rateOverTime = 5 } };
+        Frames(1);
+        Assert.Equal((50, true, 5f), (sparks.main.maxParticles, sparks.emission.enabled, sparks.emission.rateOverTime.constant));
+
+        Click("Quality");
+        Assert.Equal(("LOW", 0, 30), (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate));
+        Assert.False(fancy.gameObject.activeSelf);
+        Assert.Equal((0, false), (sparks.main.maxParticles, sparks.emission.enabled));
+        Assert.Equal(0, PlayerPrefs.GetInt("QualityDataName_Tablet", -1));
+        Click("Quality");
+        Assert.Equal(("ULTRA", 3, 60), (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate));
+        Assert.True(fancy.gameObject.activeSelf);
+        Assert.Equal((300, true), (sparks.main.maxParticles, sparks.emission.enabled));
+        Click("Quality");
+        Assert.Equal("HIGH", title.text);
+    }
+
+    [Fact]
+    public void Job12_AdsAndRescueVideo_StateReportedNoVideoPopupRestartsTheCountVideoContinuesTheLevel() {
+        LoadGameAt(3);
+        Click("Play");
+        Assert.Equal(PMGameState.Game, PluginManager.GameState);
+        Waves(new[] { Kind.Cube }, new[] { Kind.Heart });
+        RunUntil(() => OnField().Any(o => o.ObstacleState == State.Spawned), 300, "cube");
+        Hit(OnField().Single());
+        Levels.CurrentLevelParams.obstacleSpeed = 12;
+        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "loss");
+        Assert.Equal(PMGameState.Menu, PluginManager.GameState);
+        var timer = Find<Text>("Timer");
+        Assert.Equal("10", timer.text);
+        Frames(120);
+        Assert.Equal("9", timer.text);
+
+        Click("Continue");
+        Assert.True(Showing("NoVideoPopup"));
+        Frames(120);
+        Assert.Equal("9", timer.text);
+        Click("OK");
+        Frames(40);
+        Assert.Equal("10", timer.text);
+        Click("Close");
+        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Assert.True(PluginManager.IsAnyVideoAdAvaileable("GAME"));
+
+        Click("Play");
+        Levels.CurrentLevelParams.obstacleSpeed = 1.5f;
+        RunUntil(() => OnField().Any(o => o.ObstacleState == State.Spawned), 300, "cube");
+        Hit(OnField().Single());
+        Levels.CurrentLevelParams.obstacleSpeed = 12;
+        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "loss");
+        Levels.CurrentLevelParams.obstacleSpeed = 1.5f;
+        Click("Continue");
+        Assert.Contains("video shown: GAME", Log.ToString());
+        Assert.Equal((GameState.GAMEPLAY, 1), (Game.CurrentGameState, Levels.DestroyedObstaclesCount));
+        Frames(70);
+        Assert.Equal(Kind.Heart, OnField().Single().ObstacleType);
+    }
+
+    [Fact]
+    public void Job13_RemoteSwitches_BackButtonHidesItselfWhenItsRemoteFlagIsFalse() {
+        SettingFile("GAME_REMOTE_PARAMS", "GAME_BUTTON_BACK_GAMEPLAY=false");
+        LoadGame();
+        Click("Play");
+        Frames(40);
+        Assert.True(Shown("GameplayPanel"));
+        Assert.False(Named("Back").activeInHierarchy);
+        EngineHost.KeyDown(KeyCode.Escape);
+        Frames(1);
+        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+
+        Environment.SetEnvironmentVariable("GAME_REMOTE_PARAMS", null);
+        NewRun();
+        LoadGame();
+        Click("Play");
+        Frames(40);
+        Assert.True(Named("Back").activeInHierarchy);
+    }
+
+    [Fact]
+    public void Job14_RemindersAndPush_PauseSchedulesTwoRemindersResumeClearsAndTheFirstClearedLevelRegistersPush() {
+        LoadGame();
+        var reminders = PluginManager.ScheduledNotifications;
+        EngineHost.SetApplicationPaused(true);
+        Assert.Equal(new[] { DateTime.Today.AddDays(1).AddHours(9), DateTime.Today.AddDays(1).AddHours(18) }, reminders.Select(r => r.Value));
+        EngineHost.SetApplicationPaused(true);
+        Assert.Equal(2, reminders.Count);
+        EngineHost.SetApplicationPaused(false);
+        Assert.Empty(reminders);
+        EnableTestPanel.TestPanelIsEnabled = true;
+        EngineHost.SetApplicationPaused(true);
+        Assert.InRange((reminders[0].Value - DateTime.Now).TotalSeconds, 55, 61);
+        Assert.InRange((reminders[1].Value - DateTime.Now).TotalSeconds, 175, 181);
+        EngineHost.SetApplicationPaused(false);
+
+        Click("Play");
+        Game.GameEnd(false);
+        Click("Close");
+        Assert.False(PluginManager.IsPushRegistered);
+        Click("Play");
+        Game.GameEnd(true);
+        Assert.True(PluginManager.IsPushRegistered);
+        Click("Play");
+        Game.GameEnd(true);
+        Assert.Single(Log.ToString().Split('\n'), l => l.Contains("push registered"));
+    }
+
+    [Fact]
+    public void Job15_DebugTestPanel_UnbrokenHoldOpensItWithTheRemoteFlagAndItsButtonsPickLevels() {
+        SettingFile("GAME_REMOTE_PARAMS", "GAME_DEBUG_MODE=true");
+        LoadGame();
+        var panel = GameScene.Panels.Single(p => p.name == "TestPanel");
+        var hold = Named("TestPanelHold").GetComponent<EnableTestPanel>();
+        hold.OnPointerDown(null);
+        Frames(240);
+        hold.OnPointerUp(null);
+        hold.OnPointerDown(null);
+        Frames(240);
+        Assert.False(panel.activeSelf);
+        Frames(70);
+        Assert.True(panel.activeSelf && EnableTestPanel.TestPanelIsEnabled);
+
+        var field = Named("LevelField").GetComponent<InputField>();
+        field.text = "3";
+        Click("Test");
+        Assert.Equal((2, GameState.GAMEPLAY, ""), (Levels.CurrentLevel, Game.CurrentGameState, field.text));
+        Click("Next");
+        Assert.Equal(3, Levels.CurrentLevel);
+        Click("Prev");
+        Click("Prev");
+        Click("Prev");
+        Click("Prev");
+        Assert.Equal(0, Levels.CurrentLevel);
+        field.text = "junk";
+        Click("Test");
+        field.text = "0";
+        Click("Test");
+        Assert.Equal(0, Levels.CurrentLevel);
+        Assert.Contains("Error: The input string 'junk'", Log.ToString());
+        Click("Hide");
+        Assert.False(panel.activeSelf || EnableTestPanel.TestPanelIsEnabled);
+
+        Environment.SetEnvironmentVariable("GAME_REMOTE_PARAMS", null);
+        NewRun();
+        LoadGame();
+        Named("TestPanelHold").GetComponent<EnableTestPanel>().OnPointerDown(null);
+        Frames(400);
+        Assert.False(GameScene.Panels.Single(p => p.name == "TestPanel").activeSelf);
+    }
+
+    [Fact]
+    public void Job16_PowerupUnlockPopup_AfterTheFirstFinishedGameAnUnlockingLevelShowsTitleMessageAndPreview() {
+        LoadGame();
+        var popup = Find<UI.Panels.PowerupInfoPopup>("PowerupInfoPopup");
+        var preview = Find<RenderToTextureScript>("Preview");
+        Game.TestNextLevel();
+        Game.TestPrevLevel();
+        Assert.Equal((0, GameState.GAMEPLAY), (Levels.CurrentLevel, Game.CurrentGameState));
+        Assert.False(popup.IsShowed);
+        Game.GameEnd(true);
+        Assert.True(popup.IsShowed);
+        Assert.Equal(("Triple arrows", "Shoot it:\nthree arrows a shot"), (Find<Text>("PopupTitle").text, Find<Text>("PopupMessage").text));
+        Assert.True(Find<Transform>("PreviewTrippleArrows").gameObject.activeSelf);
+        Assert.True(preview.isRendering);
+        Assert.NotNull(preview.GetComponent<RawImage>().texture);
+        Frames(40);
+        Click("PopupOK");
+        Frames(40);
+        Assert.False(popup.gameObject.activeSelf || preview.isRendering || Find<Transform>("PreviewTrippleArrows").gameObject.activeSelf);
+
+        Click("Play");
+        Game.GameEnd(true);
+        Assert.Equal("Bomb", Find<Text>("PopupTitle").text);
+        Assert.True(popup.IsShowed && Find<Transform>("PreviewBomb").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Job17_SafeArea_PhoneWithEarsGetsRemotePaddingsOnceReadyAWrapperAndStretchedBars() {
+        SettingFile("GAME_REMOTE_PARAMS", "GAME_IPHONE_X_HORIZONTAL_PADDING=10;20", "GAME_IPHONE_X_VERTICAL_PADDING=100;50",
+                    "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=2", "GAME_IPHONE_X_ORIENTATIONS=portrait");
+        EngineHost.SetDevice(model: "HUAWEI P20 EML-L29");
+        GameScene.Load();
+        var scaler = Find<CanvasScaler>("Canvas");
+        var safe = Find<RectTransform>("SafeArea");
+        var bar = Find<RectTransform>("TopBar");
+        Assert.Equal(new Vector2(1080, 1920 + 165 * 2), scaler.referenceResolution);
+        Assert.Equal((new Vector2(0, -110), new Vector2(0, 55)), (safe.offsetMax, safe.offsetMin));
+        Assert.Equal((new Vector2(0, 110), new Vector2(0, -55)), (bar.offsetMax, bar.offsetMin));
+        Assert.Same(safe, Find<Transform>("MenuPanel").parent);
+        Frames(1);
+        Assert.Equal(new Vector2(1080 + 30 * 4, 1920 + 150 * 4), scaler.referenceResolution);
+        Assert.Equal((new Vector2(-20, -100), new Vector2(10, 50)), (safe.offsetMax, safe.offsetMin));
+        Assert.Equal((new Vector2(20, 100), new Vector2(-10, -50)), (bar.offsetMax, bar.offsetMin));
+        Assert.Equal((Vector2.one, Vector2.zero), (bar.anchorMax, bar.anchorMin));
+        Assert.False(Screen.autorotateToLandscapeLeft || Screen.autorotateToPortraitUpsideDown);
+        Assert.Single(Find<Transform>("Canvas").GetComponentsInChildren<RectTransform>(true), t => t.name == "SafeArea");
+
+        NewRun();
+        EngineHost.SetDevice(model: "Pixel 4");
+        EngineHost.SetScreen(1080, 2280);
+        LoadGame();
+        Assert.Equal(new Vector2(1080 + 30 * 4, 1920 + 150 * 4), Find<CanvasScaler>("Canvas").referenceResolution);
+        Assert.Equal("Canvas", Find<Transform>("MenuPanel").parent.name);
+        Assert.Null(Find<Transform>("TopBar").GetComponent<SafeAreaStretch>());
+    }
+
+    [Fact]
+    public void Job18_BackgroundDrift_PrewarmedOnTheFirstLevelParamsThenDriftSpinAndRecycle() {
+        GameScene.Load();
+        var drift = Find<Transform>("BackgroundElements").GetComponent<BackgroundElements>();
+        var elements = Enumerable.Range(0, drift.transform.childCount).Select(i => drift.transform.GetChild(i)).ToList();
+        Assert.False(drift.enabled);
+        Frames(1);
+        Assert.True(drift.enabled);
+        var prewarmed = elements.Where(e => e.position.y < 20).ToList();
+        Assert.Equal(5, prewarmed.Count);
+        Assert.All(prewarmed, e => Assert.True(Math.Abs(e.position.x) <= 5 && Math.Abs(e.position.y) <= 6.6f));
+        var start = prewarmed.Select(e => (e.position.y, e.eulerAngles.z)).ToList();
+        Frames(60);
+        Assert.All(prewarmed.Zip(start), p => Assert.InRange(p.Second.y - p.First.position.y, 0.4f, 1.6f));
+        Assert.Contains(prewarmed.Zip(start), p => Math.Abs(p.First.eulerAngles.z - p.Second.Item2) > 0.1f);
+        Frames(40);
+        Assert.Contains(elements, e => e.position.y > 9 && e.position.y <= 11 && !prewarmed.Contains(e));
+
+        bool recycled = false;
+        var last = elements.ToDictionary(e => e, e => e.position.y);
+        for (int i = 0; i < 500 && !recycled; i++) {
+            Frames(1, 0.1f);
+            recycled = elements.Any(e => last[e] < -9 && e.position.y > 9);
+            foreach (var e in elements) last[e] = e.position.y;
+        }
+        Assert.True(recycled, "no element came back to the top");
+    }
+
+    [Fact]
+    public void Job19_TapjoySceneHooks_OncePerRunSceneEventsReachTheSdkWithWrappedScenes() {
+        LoadGame();
+        var scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
+        Assert.True(TapjoyUnity.Internal.UnityCompat.ApiBindingAndroid.Installed);
+        var loaded = Sdk.LastLoadedScene;
+        Assert.Equal(("Game", true, scene.buildIndex, scene.path), (loaded.name, loaded.valid, loaded.buildIndex, loaded.path));
+        Assert.Equal(scene, (UnityEngine.SceneManagement.Scene)loaded.scene);
+        Assert.Equal("Game", Sdk.ActiveScene.name);
+        Assert.Equal(1, Sdk.sceneCount());
+        Assert.Equal("Game", Sdk.GetActiveScene().name);
+        Assert.Equal("Game", Sdk.GetSceneAt(0).name);
+        Assert.Contains("\"level\":3", Sdk.ToJson(new LevelParams { level = 3 }));
+
+        GameScene.Load();
+        Assert.Equal(("Game", false), (Sdk.LastUnloadedScene.name, Sdk.LastUnloadedScene.scene.Equals(scene) && scene.isLoaded));
+        var log = Log.ToString().Split('\n');
+        Assert.Equal(2, log.Count(l => l.Contains("[Tapjoy] scene loaded")));
+        Assert.Equal(2, log.Count(l => l.Contains("[Tapjoy] active scene changed")));
+        Assert.Single(log, l => l.Contains("[Tapjoy] scene unloaded"));
+    }
+
+    [Fact]
+    public void Job06_ArrowsAndHits_HookOnTheWayTopWallReturnsSideWallSticksAndFadesObstacleCatchesListenersHear() {
+        PlayWaves(new[] { Kind.Cube }, new[] { Kind.Wall, Kind.Heart });
+        Levels.CurrentLevelParams.obstacleSpeed = 0.5f;
+        var receiver = new GameObject("Receiver").AddComponent<ArrowHitEventReceiver>();
+        Set(receiver, "acceptedObstacleTypes", new List<ObstacleTypeEnum> { Kind.Wall });
+        Set(receiver, "acceptedArrowHitTypes", new List<ArrowTypeEnum> { ArrowTypeEnum.Normal });
+        int heard = 0;
+        receiver.OnHitted = new UnityEngine.Events.UnityEvent();
+        receiver.OnHitted.AddListener(() => heard++);
+
+        var cube = Spawned(Kind.Cube);
+        cube.Trans.position = new Vector3(0.7f, cube.Trans.position.y, 0);
+        ShootAt(new Vector3(0, 10, 0));
+        RunUntil(() => cube.ObstacleState == State.Hooked, 60, "hook");
+        var arrow = Arrows(ArrowStateEnum.Shoted).Single();
+        Assert.Same(arrow.transform, cube.Trans.parent);
+        RunUntil(() => arrow.ArrowState == ArrowStateEnum.Unused, 60, "top wall");
+        Assert.Equal((State.Unused, 0, 0), (cube.ObstacleState, Levels.DestroyedObstaclesCount, heard));
+        Assert.Equal(new Vector3(15, 0, 0), arrow.Trans.position);
+
+        ShootAt(new Vector3(-5, -1, 0));
+        RunUntil(() => arrow.ArrowState == ArrowStateEnum.HittedWall || Arrows(ArrowStateEnum.HittedWall).Length > 0, 60, "side wall");
+        arrow = Arrows(ArrowStateEnum.HittedWall).Single();
+        Vector3 stuck = arrow.Trans.position;
+        Assert.Equal(1, heard);
+        Frames(330);
+        Assert.Equal((ArrowStateEnum.HittedWall, stuck), (arrow.ArrowState, arrow.Trans.position));
+        var look = arrow.GetComponentsInChildren<MeshRenderer>().First(r => r.gameObject.activeInHierarchy);
+        Assert.InRange(look.sharedMaterial.color.a, 0.05f, 0.95f);
+        Frames(40);
+        Assert.Equal((ArrowStateEnum.Unused, new Vector3(15, 0, 0), 1f), (arrow.ArrowState, arrow.Trans.position, look.sharedMaterial.color.a));
+
+        var wall = Spawned(Kind.Wall);
+        ShootAtMoving(wall);
+        RunUntil(() => Arrows(ArrowStateEnum.HittedObstacle).Length > 0, 60, "catch");
+        arrow = Arrows(ArrowStateEnum.HittedObstacle).Single();
+        Assert.Same(wall.Trans, arrow.Trans.parent);
+        Assert.Equal((State.Spawned, 2), (wall.ObstacleState, heard));
+        float y = arrow.Trans.position.y;
+        Frames(60);
+        Assert.Equal(y - 0.5f, arrow.Trans.position.y, 2);
+    }
+
+    [Fact]
+    public void Job07_PowerUps_StarSlowsTimeTripleArrowsChargeAndABombBlastsItsNeighbours() {
+        PlayWaves(new[] { Kind.Star, Kind.Cube }, new[] { Kind.Arrows },
+                  new[] { Kind.Bomb, Kind.Cube, Kind.Heart, Kind.Triangle, Kind.Cross, Kind.Apple });
+        var counters = (triple: 0, electro: 0, fire: 0);
+        BowController.PowerUpCounterChangedEvent += (t, e, f) => counters = (t, e, f);
+        var star = Spawned(Kind.Star);
+        var cube = Spawned(Kind.Cube);
+        ShootAtMoving(star);
+        RunUntil(() => Time.timeScale <= 0.2f, 120, "slow motion");
+        Frames(1);
+        float y = cube.Trans.position.y;
+        ShootAt(new Vector3(cube.Trans.position.x, 10, 0));
+        var arrow = Arrows(ArrowStateEnum.Shoted).Single();
+        Vector3 from = arrow.Trans.position;
+        Frames(6);
+        Assert.Equal(1.5f, Vector3.Distance(from, arrow.Trans.position), 1);
+        Assert.Equal(y, cube.Trans.position.y);
+        RunUntil(() => Time.timeScale == 1, 300, "time back");
+        Frames(10);
+        Assert.True(cube.Trans.position.y < y, "the field moves again");
+        Hit(cube);
+
+        ShootAtMoving(Spawned(Kind.Arrows));
+        RunUntil(() => counters.triple == 3, 60, "triple arrows");
+        var bomb = Spawned(Kind.Bomb);
+        float bombX = bomb.Trans.position.x;
+        var row = OnField().Where(o => o != bomb).ToDictionary(o => o, o => Math.Abs(o.Trans.position.x - bombX));
+        ShootAtMoving(bomb);
+        Assert.Equal(3, Arrows(ArrowStateEnum.Shoted).Length);
+        Assert.Equal(2, counters.triple);
+        RunUntil(() => bomb.ObstacleState != State.Spawned, 60, "bomb hit");
+        Frames(1);
+        Assert.Contains(row.Values, d => d > 3.2f);
+        foreach (var (o, distance) in row) Assert.Equal(distance > 3.2f, o.ObstacleState == State.Spawned);
+    }
+
+    [Fact]
+    public void Job08_ComboPitch_DestroysInARowRaiseTheSmashPitchAPlainWallShotBreaksItANewGameResetsIt() {
+        PlayWaves(new[] { Kind.Cube }, new[] { Kind.Heart }, new[] { Kind.Triangle });
+        var channels = GuiSoundManager.Instance.GetComponentsInChildren<AudioSource>();
+        var lost = 0;
+        ComboCounter.ComboLostEvent += () => lost++;
+        ShootAtMoving(Spawned(Kind.Cube));
+        RunUntil(() => ComboCounter.Combo == 1, 60, "combo 1");
+        ShootAtMoving(Spawned(Kind.Heart));
+        RunUntil(() => ComboCounter.Combo == 2, 60, "combo 2");
+        Assert.Contains(channels, c => c.isPlaying && c.clip.name == "Smash2" && Math.Abs(c.pitch - 1.1f) < 1e-4);
+        ShootAt(new Vector3(-5, -1, 0));
+        RunUntil(() => ComboCounter.Combo == 0, 60, "combo lost");
+        Assert.Equal(1, lost);
+        ShootAtMoving(Spawned(Kind.Triangle));
+        RunUntil(() => ComboCounter.Combo == 1, 60, "combo again");
+        Click("Back");
+        Click("Play");
+        Assert.Equal((0, 2), (ComboCounter.Combo, lost));
+    }
+}
