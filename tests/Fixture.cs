@@ -9,6 +9,10 @@ using Game.LevelController;
 using Obstacles;
 using TapjoyUnity.Internal;
 using UnityEngine;
+using static UnityEngine.EngineHost;
+using static GameState;
+using Flight = Game.Arrows.ArrowStateEnum;
+using Sfx = Sound.GuiSoundTypeEnum;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
@@ -106,6 +110,9 @@ public abstract class GameTest : IDisposable {
 
     protected static GameController Game => GameController.Instance;
     protected static LevelController Levels => LevelController.Instance;
+    protected static GameState Now => Game.CurrentGameState;
+    protected static void Speed(float speed) => Levels.CurrentLevelParams.obstacleSpeed = speed;
+    protected static string TextOf(string name) => Find<Text>(name).text;
 
     /// <summary>Replaces the prepared level's waves, as level data would give them.</summary>
     protected static void Waves(params ObstacleTypeEnum[][] rows) {
@@ -132,9 +139,9 @@ public abstract class GameTest : IDisposable {
     /// <summary>Once the bow is shown, a tap on it with no drag: ends the tutorial hand and shoots nothing.</summary>
     protected static void Tap() {
         Frames(30);
-        EngineHost.PointerDown(Pixel(BowAt));
+        PointerDown(Pixel(BowAt));
         Frames(1);
-        EngineHost.PointerUp();
+        PointerUp();
         Frames(1);
     }
 
@@ -151,13 +158,13 @@ public abstract class GameTest : IDisposable {
     /// <summary>Shoots at the lowest obstacle on the field until the game leaves GAMEPLAY.</summary>
     protected static void ClearLevel(int maxFrames = 6000) {
         int start = Time.frameCount;
-        while (Game.CurrentGameState == GameState.GAMEPLAY) {
+        while (Now == GAMEPLAY) {
             Assert.True(Time.frameCount - start < maxFrames, "level not cleared");
             var low = OnField().Where(o => o.ObstacleState == ObstacleStateEnum.Spawned).OrderBy(o => o.Trans.position.y).FirstOrDefault();
             if (low == null || low.Trans.position.y > 6.5f) Frames(10);
             else {
                 ShootAtMoving(low);
-                RunUntil(() => Arrows(ArrowStateEnum.Shoted).Length == 0, 120, "arrow flight");
+                RunUntil(() => Arrows(Flight.Shoted).Length == 0, 120, "arrow flight");
             }
         }
     }
@@ -184,11 +191,11 @@ public abstract class GameTest : IDisposable {
 
     /// <summary>Press at a point, drag to another, hold there, release: the bow aims away from the drag.</summary>
     protected static void Drag(Vector3 from, Vector3 to, int holdFrames = 40) {
-        EngineHost.PointerDown(Pixel(from));
+        PointerDown(Pixel(from));
         Frames(1);
-        EngineHost.PointerMove(Pixel(to));
+        PointerMove(Pixel(to));
         Frames(holdFrames);
-        EngineHost.PointerUp();
+        PointerUp();
         Frames(1);
     }
 

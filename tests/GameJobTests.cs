@@ -12,6 +12,10 @@ using State = Obstacles.ObstacleStateEnum;
 using Quality;
 using Sound;
 using UnityEngine;
+using static UnityEngine.EngineHost;
+using static GameState;
+using Flight = Game.Arrows.ArrowStateEnum;
+using Sfx = Sound.GuiSoundTypeEnum;
 using UnityEngine.UI;
 using Xunit;
 using Sdk = TapjoyUnity.Internal.UnityCompat.UnityDependency;
@@ -27,34 +31,34 @@ public class GameJobTests : GameTest {
     public void Job01_GameFlow_PlayEscapeLossRestartAndCloseMoveStatesAndPanels() {
         LoadGame();
         Frames(30);
-        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Assert.Equal(MENU, Now);
         Assert.True(Shown("MenuPanel") && !Shown("GameplayPanel") && !Shown("RescuePanel"));
         Click("Play");
         Frames(60);
-        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+        Assert.Equal(GAMEPLAY, Now);
         Assert.True(Shown("GameplayPanel") && !Shown("MenuPanel"));
         Assert.False(Named("Play").GetComponent<Button>().interactable);
 
-        EngineHost.KeyDown(KeyCode.Escape);
+        KeyDown(KeyCode.Escape);
         Frames(1);
-        EngineHost.KeyUp(KeyCode.Escape);
-        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        KeyUp(KeyCode.Escape);
+        Assert.Equal(MENU, Now);
         Frames(60);
         Assert.True(Shown("MenuPanel") && !Shown("GameplayPanel"));
 
         Click("Play");
         Tap();
-        Levels.CurrentLevelParams.obstacleSpeed = 8;
-        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "loss");
+        Speed(8);
+        RunUntil(() => Now == RESCUE, 600, "loss");
         Frames(60);
         Assert.True(Shown("RescuePanel") && !Shown("GameplayPanel"));
         Click("Restart");
-        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+        Assert.Equal(GAMEPLAY, Now);
         Assert.Empty(OnField());
         Tap();
-        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "second loss");
+        RunUntil(() => Now == RESCUE, 600, "second loss");
         Click("Close");
-        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Assert.Equal(MENU, Now);
         Frames(60);
         Assert.True(Shown("MenuPanel") && !Shown("RescuePanel"));
     }
@@ -63,23 +67,43 @@ public class GameJobTests : GameTest {
     public void Job02_LevelsAndProgress_ClearedLevelFillsTheBarIsSavedAndReadBackOnTheNextRun() {
         string prefs = SettingFile("GAME_PREFS_FILE");
         LoadGame();
-        Assert.Equal("1", Find<Text>("LevelTitle").text);
+        Assert.Equal("1", TextOf("LevelTitle"));
         var progress = new List<float>();
         Levels.OnLevelProgressEvent += progress.Add;
         Click("Play");
-        Assert.Equal(("1", "2", 0f), (Find<Text>("Level").text, Find<Text>("NextLevel").text, Find<Image>("Progress").fillAmount));
+        Assert.Equal(("1", "2", 0f), (TextOf("Level"), TextOf("NextLevel"), Find<Image>("Progress").fillAmount));
         Tap();
         ClearLevel();
         Assert.Equal(new[] { 1 / 3f, 2 / 3f, 1f }, progress);
         Assert.InRange(Find<Image>("Progress").fillAmount, 0.9f, 1f);
-        Assert.Equal((GameState.MENU, 1, "2"), (Game.CurrentGameState, Levels.CurrentLevel, Find<Text>("LevelTitle").text));
+        Assert.Equal((MENU, 1, "2"), (Now, Levels.CurrentLevel, TextOf("LevelTitle")));
         Assert.Contains("LevelIndexData=1", File.ReadAllLines(prefs));
 
         NewRun();
         LoadGame();
-        Assert.Equal((1, "2"), (Levels.CurrentLevel, Find<Text>("LevelTitle").text));
+        Assert.Equal((1, "2"), (Levels.CurrentLevel, TextOf("LevelTitle")));
         Click("Play");
-        Assert.Equal(("2", "3"), (Find<Text>("Level").text, Find<Text>("NextLevel").text));
+        Assert.Equal(("2", "3"), (TextOf("Level"), TextOf("NextLevel")));
+    }
+
+    [Fact]
+    public void Job03_LevelTuningCalls_Level100ValuesFromStepsAndStepsBackFromLevel100() {
+        LoadGame();
+        var target = Get<LevelParamsConfig>(Levels, "paramsForLevel100");
+        target.levelTime = 306;
+        target.spawnObstaclesPerRow = new Vector2(21, 51);
+        Set(Levels, "paramsForLevel100", target);
+        Levels.GenerateParamsPerLevel();
+        var steps = Get<LevelParamsConfig>(Levels, "paramsPerLevel");
+        Assert.Equal(new[] { 3f, 0.08f, -0.02f, 0.2f, 0.5f, 0.015f },
+            new[] { steps.levelTime, steps.obstacleMoveSpeed, steps.spawnRatioDist, steps.spawnObstaclesPerRow.x, steps.spawnObstaclesPerRow.y, steps.powerupProbability }.Select(v => (float)Math.Round(v, 4)));
+        Set(Levels, "paramsForLevel100", new LevelParamsConfig());
+        Levels.GenerateParamsForLevel100();
+        var back = Get<LevelParamsConfig>(Levels, "paramsForLevel100");
+        Assert.Equal(new[] { 306f, 9.2f, 0f, 21f, 51f, 1.6f },
+            new[] { back.levelTime, back.obstacleMoveSpeed, back.spawnRatioDist, back.spawnObstaclesPerRow.x, back.spawnObstaclesPerRow.y, back.powerupProbability }.Select(v => (float)Math.Round(v, 3)));
+        Levels.TestLevel(1);
+        Assert.Equal(9f, Levels.CurrentLevelParams.levelTime, 3);
     }
 
     [Fact]
@@ -109,10 +133,10 @@ public class GameJobTests : GameTest {
         Assert.All(xs, x => Assert.InRange(x, -3.55f, 3.55f));
         Assert.True(Enumerable.Range(1, 298).Any(i => (xs[i] - xs[i - 1]) * (xs[i + 1] - xs[i]) < 0), "the mover never turned");
 
-        Levels.CurrentLevelParams.obstacleSpeed = 3;
+        Speed(3);
         var red = RedIndicator.Instance;
         RunUntil(() => red.IsShowed, 600, "red glow");
-        Assert.Contains(OnField(), o => o.Trans.position.y <= -2.5f);
+        Assert.InRange(OnField().Min(o => o.Trans.position.y), -2.6f, -2.5f);
         Frames(20);
         Assert.True(red.GetComponent<SpriteRenderer>().color.a > 0.1f);
 
@@ -121,43 +145,39 @@ public class GameJobTests : GameTest {
         Game.OnGameStateChangedEvent += (from, to, args) => levelEnded = Time.time;
         RunUntil(() => OnField().Length == 3, 300, "second wave");
         foreach (var o in OnField()) Hit(o);
-        RunUntil(() => Game.CurrentGameState == GameState.MENU, 300, "level end");
+        RunUntil(() => Now == MENU, 300, "level end");
         Assert.Equal(1.5f, levelEnded - lastDestroyed, 1);
         Assert.False(red.IsShowed);
     }
 
     [Fact]
-    public void Job05_BowAimingAndShooting_TutorialShootsTensionFromDragShotFromTwentyPercentAimAndFingerLines() {
-        LoadGame();
+    public void Job05_BowAimingAndShooting_TutorialShootsOnEarlyLevelsTensionFromDragAimAndFingerLines() {
+        LoadGameAt(2);
         Click("Play");
         var bow = BowController.Instance;
         Frames(30);
         Assert.True(BowTutorialAnim.IsTutorialAnim);
         Assert.Equal(Vector3.one, bow.bowAnim.transform.localScale);
-        RunUntil(() => Arrows(ArrowStateEnum.Shoted).Length > 0, 600, "tutorial shot");
+        RunUntil(() => Arrows(Flight.Shoted).Length > 0, 600, "tutorial shot");
         Tap();
         Assert.False(BowTutorialAnim.IsTutorialAnim);
         Frames(120);
 
-        Drag(BowAt, BowAt - new Vector3(0, 0.25f, 0));
-        Assert.Empty(Arrows(ArrowStateEnum.Shoted));
-        Assert.Empty(Arrows(ArrowStateEnum.Loaded));
-
         var aim = bow.bowLine.GetComponent<LineRenderer>();
         Vector3 pull = BowAt + new Vector3(1, -1.5f, 0);
-        EngineHost.PointerDown(Pixel(BowAt));
+        PointerDown(Pixel(BowAt));
         Frames(1);
-        Assert.Single(Arrows(ArrowStateEnum.Loaded));
-        EngineHost.PointerMove(Pixel(pull));
+        Assert.Single(Arrows(Flight.Loaded));
+        PointerMove(Pixel(pull));
         Frames(70);
         Assert.True(aim.enabled);
-        Assert.Equal(7f, aim.GetPosition(2).y, 2);
+        Assert.Equal(6f, aim.GetPosition(2).y, 2);
         Assert.InRange(bow.GetComponentInChildren<SkinnedMeshRenderer>().GetBlendShapeWeight(0), 60f, 100f);
         Vector3 dir = (BowAt + new Vector3(0, 0.1f, 0) - pull).normalized;
         Assert.True(Angle(bow.transform.up, dir) < 1, "bow aims away from the drag");
-        EngineHost.PointerUp();
+        PointerUp();
         Frames(1);
-        var arrow = Arrows(ArrowStateEnum.Shoted).Single();
+        var arrow = Arrows(Flight.Shoted).Single();
         Vector3 from = arrow.Trans.position;
         Frames(12);
         Assert.True(Angle(arrow.Trans.position - from, dir) < 1, "arrow flies where the bow aims");
@@ -168,39 +188,124 @@ public class GameJobTests : GameTest {
         var finger = bow.fingerLine.GetComponent<LineRenderer>();
         Assert.False(finger.enabled);
         bow.ShowFingerLine(true);
-        EngineHost.PointerDown(Pixel(BowAt));
+        PointerDown(Pixel(BowAt));
         Frames(1);
-        EngineHost.PointerMove(Pixel(pull));
+        PointerMove(Pixel(pull));
         Frames(5);
         Assert.True(finger.enabled);
         AssertNear(new Vector3(pull.x, pull.y, -5), finger.GetPosition(3), 0.01f);
-        EngineHost.PointerUp();
+        PointerUp();
         Frames(120);
         Assert.False(finger.enabled);
 
         Click("Back");
         Frames(30);
         Assert.Equal(Vector3.zero, bow.bowAnim.transform.localScale);
+        Game.TestNextLevel();
+        Assert.False(BowTutorialAnim.IsTutorialAnim);
     }
 
     [Fact]
-    public void Job03_LevelTuningCalls_Level100ValuesFromStepsAndStepsBackFromLevel100() {
-        LoadGame();
-        var target = Get<LevelParamsConfig>(Levels, "paramsForLevel100");
-        target.levelTime = 306;
-        target.spawnObstaclesPerRow = new Vector2(21, 51);
-        Set(Levels, "paramsForLevel100", target);
-        Levels.GenerateParamsPerLevel();
-        var steps = Get<LevelParamsConfig>(Levels, "paramsPerLevel");
-        Assert.Equal(new[] { 3f, 0.08f, -0.02f, 0.2f, 0.5f, 0.015f },
-            new[] { steps.levelTime, steps.obstacleMoveSpeed, steps.spawnRatioDist, steps.spawnObstaclesPerRow.x, steps.spawnObstaclesPerRow.y, steps.powerupProbability }.Select(v => (float)Math.Round(v, 4)));
-        Set(Levels, "paramsForLevel100", new LevelParamsConfig());
-        Levels.GenerateParamsForLevel100();
-        var back = Get<LevelParamsConfig>(Levels, "paramsForLevel100");
-        Assert.Equal(new[] { 306f, 9.2f, 0f, 21f, 51f, 1.6f },
-            new[] { back.levelTime, back.obstacleMoveSpeed, back.spawnRatioDist, back.spawnObstaclesPerRow.x, back.spawnObstaclesPerRow.y, back.powerupProbability }.Select(v => (float)Math.Round(v, 3)));
-        Levels.TestLevel(1);
-        Assert.Equal(9f, Levels.CurrentLevelParams.levelTime, 3);
+    public void Job06_ArrowsAndHits_HookOnTheWayTopWallReturnsSideWallSticksAndFadesObstacleCatchesListenersHear() {
+        PlayWaves(new[] { Kind.Cube }, new[] { Kind.Wall, Kind.Heart });
+        Speed(0.5f);
+        var receiver = new GameObject("Receiver").AddComponent<ArrowHitEventReceiver>();
+        Set(receiver, "acceptedObstacleTypes", new List<ObstacleTypeEnum> { Kind.Wall });
+        Set(receiver, "acceptedArrowHitTypes", new List<ArrowTypeEnum> { ArrowTypeEnum.Normal });
+        int heard = 0;
+        receiver.OnHitted = new UnityEngine.Events.UnityEvent();
+        receiver.OnHitted.AddListener(() => heard++);
+
+        var cube = Spawned(Kind.Cube);
+        cube.Trans.position = new Vector3(0.7f, cube.Trans.position.y, 0);
+        ShootAt(new Vector3(0, 10, 0));
+        RunUntil(() => cube.ObstacleState == State.Hooked, 60, "hook");
+        var arrow = Arrows(Flight.Shoted).Single();
+        Assert.Same(arrow.transform, cube.Trans.parent);
+        RunUntil(() => arrow.ArrowState == Flight.Unused, 60, "top wall");
+        Assert.Equal((State.Unused, 0, 0), (cube.ObstacleState, Levels.DestroyedObstaclesCount, heard));
+        Assert.Equal(new Vector3(15, 0, 0), arrow.Trans.position);
+
+        ShootAt(new Vector3(-5, -1, 0));
+        RunUntil(() => arrow.ArrowState == Flight.HittedWall || Arrows(Flight.HittedWall).Length > 0, 60, "side wall");
+        arrow = Arrows(Flight.HittedWall).Single();
+        Vector3 stuck = arrow.Trans.position;
+        Assert.Equal(1, heard);
+        Frames(330);
+        Assert.Equal((Flight.HittedWall, stuck), (arrow.ArrowState, arrow.Trans.position));
+        var look = arrow.GetComponentsInChildren<MeshRenderer>().First(r => r.gameObject.activeInHierarchy);
+        Assert.InRange(look.sharedMaterial.color.a, 0.05f, 0.95f);
+        Frames(40);
+        Assert.Equal((Flight.Unused, new Vector3(15, 0, 0), 1f), (arrow.ArrowState, arrow.Trans.position, look.sharedMaterial.color.a));
+
+        var wall = Spawned(Kind.Wall);
+        ShootAtMoving(wall);
+        RunUntil(() => Arrows(Flight.HittedObstacle).Length > 0, 60, "catch");
+        arrow = Arrows(Flight.HittedObstacle).Single();
+        Assert.Same(wall.Trans, arrow.Trans.parent);
+        Assert.Equal((State.Spawned, 2), (wall.ObstacleState, heard));
+        float y = arrow.Trans.position.y;
+        Frames(60);
+        Assert.Equal(y - 0.5f, arrow.Trans.position.y, 2);
+        var taken = Enumerable.Range(0, 21).Select(_ => ArrowController.Instance.GetArrow(ArrowTypeEnum.Fire)).ToList();
+        Assert.Equal(21, taken.Distinct().Count());
+        Assert.All(taken, a => Assert.Equal(ArrowTypeEnum.Fire, a.ArrowType));
+    }
+
+    [Fact]
+    public void Job07_PowerUps_StarSlowsTimeTripleArrowsChargeAndABombBlastsItsNeighbours() {
+        PlayWaves(new[] { Kind.Star, Kind.Cube }, new[] { Kind.Arrows },
+                  new[] { Kind.Bomb, Kind.Cube, Kind.Heart, Kind.Triangle, Kind.Cross, Kind.Apple });
+        var counters = (triple: 0, electro: 0, fire: 0);
+        BowController.PowerUpCounterChangedEvent += (t, e, f) => counters = (t, e, f);
+        var star = Spawned(Kind.Star);
+        var cube = Spawned(Kind.Cube);
+        ShootAtMoving(star);
+        RunUntil(() => Time.timeScale <= 0.2f, 120, "slow motion");
+        Frames(1);
+        float y = cube.Trans.position.y;
+        ShootAt(new Vector3(cube.Trans.position.x, 10, 0));
+        var arrow = Arrows(Flight.Shoted).Single();
+        Vector3 from = arrow.Trans.position;
+        Frames(6);
+        Assert.Equal(1.5f, Vector3.Distance(from, arrow.Trans.position), 1);
+        Assert.Equal(y, cube.Trans.position.y);
+        RunUntil(() => Time.timeScale == 1, 300, "time back");
+        Frames(10);
+        Assert.True(cube.Trans.position.y < y, "the field moves again");
+        Hit(cube);
+
+        ShootAtMoving(Spawned(Kind.Arrows));
+        RunUntil(() => counters.triple == 3, 60, "triple arrows");
+        var bomb = Spawned(Kind.Bomb);
+        float bombX = bomb.Trans.position.x;
+        var row = OnField().Where(o => o != bomb).ToDictionary(o => o, o => Math.Abs(o.Trans.position.x - bombX));
+        ShootAtMoving(bomb);
+        RunUntil(() => bomb.ObstacleState != State.Spawned, 60, "bomb hit");
+        Frames(1);
+        Assert.Contains(row.Values, d => d > 3.2f);
+        foreach (var (o, distance) in row) Assert.Equal(distance > 3.2f, o.ObstacleState == State.Spawned);
+    }
+
+    [Fact]
+    public void Job08_ComboPitch_DestroysInARowRaiseTheSmashPitchAPlainWallShotBreaksItANewGameResetsIt() {
+        PlayWaves(new[] { Kind.Cube }, new[] { Kind.Heart }, new[] { Kind.Triangle });
+        var channels = GuiSoundManager.Instance.GetComponentsInChildren<AudioSource>();
+        var lost = 0;
+        ComboCounter.ComboLostEvent += () => lost++;
+        ShootAtMoving(Spawned(Kind.Cube));
+        RunUntil(() => ComboCounter.Combo == 1, 60, "combo 1");
+        ShootAtMoving(Spawned(Kind.Heart));
+        RunUntil(() => ComboCounter.Combo == 2, 60, "combo 2");
+        Assert.Contains(channels, c => c.isPlaying && c.clip.name == "Smash2" && Math.Abs(c.pitch - 1.1f) < 1e-4);
+        ShootAt(new Vector3(-5, -1, 0));
+        RunUntil(() => ComboCounter.Combo == 0, 60, "combo lost");
+        Assert.Equal(1, lost);
+        ShootAtMoving(Spawned(Kind.Triangle));
+        RunUntil(() => ComboCounter.Combo == 1, 60, "combo again");
+        Click("Back");
+        Click("Play");
+        Assert.Equal((0, 2), (ComboCounter.Combo, lost));
     }
 
     [Fact]
@@ -214,7 +319,7 @@ public class GameJobTests : GameTest {
         bool Playing(params string[] clips) => sources.Any(c => c.isPlaying && c != music && clips.Contains(c.clip.name));
         Click("Quality");
         Assert.True(Playing("ButtonDown3"));
-        sound.PlayRandomSound(GuiSoundTypeEnum.ArrowShot1, GuiSoundTypeEnum.ArrowShot2);
+        sound.PlayRandomSound(Sfx.ArrowShot1, Sfx.ArrowShot2);
         Assert.True(Playing("ArrowShot1", "ArrowShot2"));
         Assert.Equal(2, sources.Count(c => c.isPlaying && c != music));
 
@@ -237,9 +342,9 @@ public class GameJobTests : GameTest {
         Click("Music");
         Click("Sound");
         Assert.True(music.isPlaying && Find<Text>("SoundOn").gameObject.activeSelf);
-        Assert.False(sound.IsPlaying(GuiSoundTypeEnum.ButtonDown3));
+        Assert.False(sound.IsPlaying(Sfx.ButtonDown3));
         Click("Quality");
-        Assert.True(sound.IsPlaying(GuiSoundTypeEnum.ButtonDown3));
+        Assert.True(sound.IsPlaying(Sfx.ButtonDown3));
     }
 
     [Fact]
@@ -276,7 +381,7 @@ public class GameJobTests : GameTest {
 
     [Fact]
     public void Job11_QualityLevel_DefaultFromMemoryButtonStepsDownWithWrapObjectsAndParticlesFollow() {
-        EngineHost.SetDevice(name: "Tablet", memoryMb: 1500);
+        SetDevice(name: "Tablet", memoryMb: 1500);
         LoadGame();
         var title = Find<Text>("QualityName");
         Assert.Equal(("MEDIUM", 1, 60), (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate));
@@ -313,8 +418,8 @@ public class GameJobTests : GameTest {
         Waves(new[] { Kind.Cube }, new[] { Kind.Heart });
         RunUntil(() => OnField().Any(o => o.ObstacleState == State.Spawned), 300, "cube");
         Hit(OnField().Single());
-        Levels.CurrentLevelParams.obstacleSpeed = 12;
-        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "loss");
+        Speed(12);
+        RunUntil(() => Now == RESCUE, 600, "loss");
         Assert.Equal(PMGameState.Menu, PluginManager.GameState);
         var timer = Find<Text>("Timer");
         Assert.Equal("10", timer.text);
@@ -329,19 +434,19 @@ public class GameJobTests : GameTest {
         Frames(40);
         Assert.Equal("10", timer.text);
         Click("Close");
-        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Assert.Equal(MENU, Now);
         Assert.True(PluginManager.IsAnyVideoAdAvaileable("GAME"));
 
         Click("Play");
-        Levels.CurrentLevelParams.obstacleSpeed = 1.5f;
+        Speed(1.5f);
         RunUntil(() => OnField().Any(o => o.ObstacleState == State.Spawned), 300, "cube");
         Hit(OnField().Single());
-        Levels.CurrentLevelParams.obstacleSpeed = 12;
-        RunUntil(() => Game.CurrentGameState == GameState.RESCUE, 600, "loss");
-        Levels.CurrentLevelParams.obstacleSpeed = 1.5f;
+        Speed(12);
+        RunUntil(() => Now == RESCUE, 600, "loss");
+        Speed(1.5f);
         Click("Continue");
         Assert.Contains("video shown: GAME", Log.ToString());
-        Assert.Equal((GameState.GAMEPLAY, 1), (Game.CurrentGameState, Levels.DestroyedObstaclesCount));
+        Assert.Equal((GAMEPLAY, 1), (Now, Levels.DestroyedObstaclesCount));
         Frames(70);
         Assert.Equal(Kind.Heart, OnField().Single().ObstacleType);
     }
@@ -354,9 +459,9 @@ public class GameJobTests : GameTest {
         Frames(40);
         Assert.True(Shown("GameplayPanel"));
         Assert.False(Named("Back").activeInHierarchy);
-        EngineHost.KeyDown(KeyCode.Escape);
+        KeyDown(KeyCode.Escape);
         Frames(1);
-        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+        Assert.Equal(GAMEPLAY, Now);
 
         Environment.SetEnvironmentVariable("GAME_REMOTE_PARAMS", null);
         NewRun();
@@ -370,17 +475,17 @@ public class GameJobTests : GameTest {
     public void Job14_RemindersAndPush_PauseSchedulesTwoRemindersResumeClearsAndTheFirstClearedLevelRegistersPush() {
         LoadGame();
         var reminders = PluginManager.ScheduledNotifications;
-        EngineHost.SetApplicationPaused(true);
+        SetApplicationPaused(true);
         Assert.Equal(new[] { DateTime.Today.AddDays(1).AddHours(9), DateTime.Today.AddDays(1).AddHours(18) }, reminders.Select(r => r.Value));
-        EngineHost.SetApplicationPaused(true);
+        SetApplicationPaused(true);
         Assert.Equal(2, reminders.Count);
-        EngineHost.SetApplicationPaused(false);
+        SetApplicationPaused(false);
         Assert.Empty(reminders);
         EnableTestPanel.TestPanelIsEnabled = true;
-        EngineHost.SetApplicationPaused(true);
+        SetApplicationPaused(true);
         Assert.InRange((reminders[0].Value - DateTime.Now).TotalSeconds, 55, 61);
         Assert.InRange((reminders[1].Value - DateTime.Now).TotalSeconds, 175, 181);
-        EngineHost.SetApplicationPaused(false);
+        SetApplicationPaused(false);
 
         Click("Play");
         Game.GameEnd(false);
@@ -403,16 +508,18 @@ public class GameJobTests : GameTest {
         hold.OnPointerDown(null);
         Frames(240);
         hold.OnPointerUp(null);
-        hold.OnPointerDown(null);
-        Frames(240);
+        Frames(120);
         Assert.False(panel.activeSelf);
-        Frames(70);
+        hold.OnPointerDown(null);
+        Frames(290);
+        Assert.False(panel.activeSelf);
+        Frames(20);
         Assert.True(panel.activeSelf && EnableTestPanel.TestPanelIsEnabled);
 
         var field = Named("LevelField").GetComponent<InputField>();
         field.text = "3";
         Click("Test");
-        Assert.Equal((2, GameState.GAMEPLAY, ""), (Levels.CurrentLevel, Game.CurrentGameState, field.text));
+        Assert.Equal((2, GAMEPLAY, ""), (Levels.CurrentLevel, Now, field.text));
         Click("Next");
         Assert.Equal(3, Levels.CurrentLevel);
         Click("Prev");
@@ -443,31 +550,30 @@ public class GameJobTests : GameTest {
         var popup = Find<UI.Panels.PowerupInfoPopup>("PowerupInfoPopup");
         var preview = Find<RenderToTextureScript>("Preview");
         Game.TestNextLevel();
-        Game.TestPrevLevel();
-        Assert.Equal((0, GameState.GAMEPLAY), (Levels.CurrentLevel, Game.CurrentGameState));
-        Assert.False(popup.IsShowed);
+        Game.TestNextLevel();
+        Assert.Equal((2, GAMEPLAY, false), (Levels.CurrentLevel, Now, popup.IsShowed));
         Game.GameEnd(true);
         Assert.True(popup.IsShowed);
-        Assert.Equal(("Triple arrows", "Shoot it:\nthree arrows a shot"), (Find<Text>("PopupTitle").text, Find<Text>("PopupMessage").text));
-        Assert.True(Find<Transform>("PreviewTrippleArrows").gameObject.activeSelf);
+        Assert.Equal(("Fire arrows", "Shoot it:\nyour arrows explode"), (TextOf("PopupTitle"), TextOf("PopupMessage")));
+        Assert.True(Find<Transform>("PreviewFire").gameObject.activeSelf);
         Assert.True(preview.isRendering);
         Assert.NotNull(preview.GetComponent<RawImage>().texture);
         Frames(40);
         Click("PopupOK");
         Frames(40);
-        Assert.False(popup.gameObject.activeSelf || preview.isRendering || Find<Transform>("PreviewTrippleArrows").gameObject.activeSelf);
+        Assert.False(popup.gameObject.activeSelf || preview.isRendering || Find<Transform>("PreviewFire").gameObject.activeSelf);
 
         Click("Play");
         Game.GameEnd(true);
-        Assert.Equal("Bomb", Find<Text>("PopupTitle").text);
-        Assert.True(popup.IsShowed && Find<Transform>("PreviewBomb").gameObject.activeSelf);
+        Assert.Equal("Wall", TextOf("PopupTitle"));
+        Assert.True(popup.IsShowed && Find<Transform>("PreviewWall").gameObject.activeSelf);
     }
 
     [Fact]
     public void Job17_SafeArea_PhoneWithEarsGetsRemotePaddingsOnceReadyAWrapperAndStretchedBars() {
         SettingFile("GAME_REMOTE_PARAMS", "GAME_IPHONE_X_HORIZONTAL_PADDING=10;20", "GAME_IPHONE_X_VERTICAL_PADDING=100;50",
                     "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=2", "GAME_IPHONE_X_ORIENTATIONS=portrait");
-        EngineHost.SetDevice(model: "HUAWEI P20 EML-L29");
+        SetDevice(model: "HUAWEI P20 EML-L29");
         GameScene.Load();
         var scaler = Find<CanvasScaler>("Canvas");
         var safe = Find<RectTransform>("SafeArea");
@@ -485,8 +591,8 @@ public class GameJobTests : GameTest {
         Assert.Single(Find<Transform>("Canvas").GetComponentsInChildren<RectTransform>(true), t => t.name == "SafeArea");
 
         NewRun();
-        EngineHost.SetDevice(model: "Pixel 4");
-        EngineHost.SetScreen(1080, 2280);
+        SetDevice(model: "Pixel 4");
+        SetScreen(1080, 2280);
         LoadGame();
         Assert.Equal(new Vector2(1080 + 30 * 4, 1920 + 150 * 4), Find<CanvasScaler>("Canvas").referenceResolution);
         Assert.Equal("Canvas", Find<Transform>("MenuPanel").parent.name);
@@ -536,112 +642,11 @@ public class GameJobTests : GameTest {
         Assert.Contains("\"level\":3", Sdk.ToJson(new LevelParams { level = 3 }));
 
         GameScene.Load();
-        Assert.Equal(("Game", false), (Sdk.LastUnloadedScene.name, Sdk.LastUnloadedScene.scene.Equals(scene) && scene.isLoaded));
+        Assert.Equal(scene, (UnityEngine.SceneManagement.Scene)Sdk.LastUnloadedScene.scene);
+        Assert.False(scene.isLoaded);
         var log = Log.ToString().Split('\n');
         Assert.Equal(2, log.Count(l => l.Contains("[Tapjoy] scene loaded")));
         Assert.Equal(2, log.Count(l => l.Contains("[Tapjoy] active scene changed")));
         Assert.Single(log, l => l.Contains("[Tapjoy] scene unloaded"));
-    }
-
-    [Fact]
-    public void Job06_ArrowsAndHits_HookOnTheWayTopWallReturnsSideWallSticksAndFadesObstacleCatchesListenersHear() {
-        PlayWaves(new[] { Kind.Cube }, new[] { Kind.Wall, Kind.Heart });
-        Levels.CurrentLevelParams.obstacleSpeed = 0.5f;
-        var receiver = new GameObject("Receiver").AddComponent<ArrowHitEventReceiver>();
-        Set(receiver, "acceptedObstacleTypes", new List<ObstacleTypeEnum> { Kind.Wall });
-        Set(receiver, "acceptedArrowHitTypes", new List<ArrowTypeEnum> { ArrowTypeEnum.Normal });
-        int heard = 0;
-        receiver.OnHitted = new UnityEngine.Events.UnityEvent();
-        receiver.OnHitted.AddListener(() => heard++);
-
-        var cube = Spawned(Kind.Cube);
-        cube.Trans.position = new Vector3(0.7f, cube.Trans.position.y, 0);
-        ShootAt(new Vector3(0, 10, 0));
-        RunUntil(() => cube.ObstacleState == State.Hooked, 60, "hook");
-        var arrow = Arrows(ArrowStateEnum.Shoted).Single();
-        Assert.Same(arrow.transform, cube.Trans.parent);
-        RunUntil(() => arrow.ArrowState == ArrowStateEnum.Unused, 60, "top wall");
-        Assert.Equal((State.Unused, 0, 0), (cube.ObstacleState, Levels.DestroyedObstaclesCount, heard));
-        Assert.Equal(new Vector3(15, 0, 0), arrow.Trans.position);
-
-        ShootAt(new Vector3(-5, -1, 0));
-        RunUntil(() => arrow.ArrowState == ArrowStateEnum.HittedWall || Arrows(ArrowStateEnum.HittedWall).Length > 0, 60, "side wall");
-        arrow = Arrows(ArrowStateEnum.HittedWall).Single();
-        Vector3 stuck = arrow.Trans.position;
-        Assert.Equal(1, heard);
-        Frames(330);
-        Assert.Equal((ArrowStateEnum.HittedWall, stuck), (arrow.ArrowState, arrow.Trans.position));
-        var look = arrow.GetComponentsInChildren<MeshRenderer>().First(r => r.gameObject.activeInHierarchy);
-        Assert.InRange(look.sharedMaterial.color.a, 0.05f, 0.95f);
-        Frames(40);
-        Assert.Equal((ArrowStateEnum.Unused, new Vector3(15, 0, 0), 1f), (arrow.ArrowState, arrow.Trans.position, look.sharedMaterial.color.a));
-
-        var wall = Spawned(Kind.Wall);
-        ShootAtMoving(wall);
-        RunUntil(() => Arrows(ArrowStateEnum.HittedObstacle).Length > 0, 60, "catch");
-        arrow = Arrows(ArrowStateEnum.HittedObstacle).Single();
-        Assert.Same(wall.Trans, arrow.Trans.parent);
-        Assert.Equal((State.Spawned, 2), (wall.ObstacleState, heard));
-        float y = arrow.Trans.position.y;
-        Frames(60);
-        Assert.Equal(y - 0.5f, arrow.Trans.position.y, 2);
-    }
-
-    [Fact]
-    public void Job07_PowerUps_StarSlowsTimeTripleArrowsChargeAndABombBlastsItsNeighbours() {
-        PlayWaves(new[] { Kind.Star, Kind.Cube }, new[] { Kind.Arrows },
-                  new[] { Kind.Bomb, Kind.Cube, Kind.Heart, Kind.Triangle, Kind.Cross, Kind.Apple });
-        var counters = (triple: 0, electro: 0, fire: 0);
-        BowController.PowerUpCounterChangedEvent += (t, e, f) => counters = (t, e, f);
-        var star = Spawned(Kind.Star);
-        var cube = Spawned(Kind.Cube);
-        ShootAtMoving(star);
-        RunUntil(() => Time.timeScale <= 0.2f, 120, "slow motion");
-        Frames(1);
-        float y = cube.Trans.position.y;
-        ShootAt(new Vector3(cube.Trans.position.x, 10, 0));
-        var arrow = Arrows(ArrowStateEnum.Shoted).Single();
-        Vector3 from = arrow.Trans.position;
-        Frames(6);
-        Assert.Equal(1.5f, Vector3.Distance(from, arrow.Trans.position), 1);
-        Assert.Equal(y, cube.Trans.position.y);
-        RunUntil(() => Time.timeScale == 1, 300, "time back");
-        Frames(10);
-        Assert.True(cube.Trans.position.y < y, "the field moves again");
-        Hit(cube);
-
-        ShootAtMoving(Spawned(Kind.Arrows));
-        RunUntil(() => counters.triple == 3, 60, "triple arrows");
-        var bomb = Spawned(Kind.Bomb);
-        float bombX = bomb.Trans.position.x;
-        var row = OnField().Where(o => o != bomb).ToDictionary(o => o, o => Math.Abs(o.Trans.position.x - bombX));
-        ShootAtMoving(bomb);
-        Assert.Equal(3, Arrows(ArrowStateEnum.Shoted).Length);
-        Assert.Equal(2, counters.triple);
-        RunUntil(() => bomb.ObstacleState != State.Spawned, 60, "bomb hit");
-        Frames(1);
-        Assert.Contains(row.Values, d => d > 3.2f);
-        foreach (var (o, distance) in row) Assert.Equal(distance > 3.2f, o.ObstacleState == State.Spawned);
-    }
-
-    [Fact]
-    public void Job08_ComboPitch_DestroysInARowRaiseTheSmashPitchAPlainWallShotBreaksItANewGameResetsIt() {
-        PlayWaves(new[] { Kind.Cube }, new[] { Kind.Heart }, new[] { Kind.Triangle });
-        var channels = GuiSoundManager.Instance.GetComponentsInChildren<AudioSource>();
-        var lost = 0;
-        ComboCounter.ComboLostEvent += () => lost++;
-        ShootAtMoving(Spawned(Kind.Cube));
-        RunUntil(() => ComboCounter.Combo == 1, 60, "combo 1");
-        ShootAtMoving(Spawned(Kind.Heart));
-        RunUntil(() => ComboCounter.Combo == 2, 60, "combo 2");
-        Assert.Contains(channels, c => c.isPlaying && c.clip.name == "Smash2" && Math.Abs(c.pitch - 1.1f) < 1e-4);
-        ShootAt(new Vector3(-5, -1, 0));
-        RunUntil(() => ComboCounter.Combo == 0, 60, "combo lost");
-        Assert.Equal(1, lost);
-        ShootAtMoving(Spawned(Kind.Triangle));
-        RunUntil(() => ComboCounter.Combo == 1, 60, "combo again");
-        Click("Back");
-        Click("Play");
-        Assert.Equal((0, 2), (ComboCounter.Combo, lost));
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
+using static UnityEngine.EngineHost;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Utils;
@@ -34,7 +35,7 @@ public class HelperJobTests : GameTest {
         ShakeAnim once = null, looped = null;
         AlphaPulseAnim pulse = null;
         Text label = null;
-        EngineHost.LoadScene("Shake", () => {
+        LoadScene("Shake", () => {
             once = Obj("Once", null, 1, 2).AddComponent<ShakeAnim>();
             once.shakeType = ShakeAnim.ShakeType.POSITION;
             once.duration = 0.5f;
@@ -78,7 +79,7 @@ public class HelperJobTests : GameTest {
 
     [Fact]
     public void Job21_CameraAndLayoutHelpers_FitTallScreenMoveToEdgesAndActivateByPlatform() {
-        EngineHost.SetScreen(1080, 2340);
+        SetScreen(1080, 2340);
         Camera cam = null, square = null;
         GameObject right = null, left = null, top = null, iosOnly = null, android = null;
         GameObject Edge(string name, MoveToEdge.ScreenEdge edge, float percent) {
@@ -89,7 +90,7 @@ public class HelperJobTests : GameTest {
             Set(move, "percentToMove_0_1", percent);
             return go;
         }
-        EngineHost.LoadScene("Layout", () => {
+        LoadScene("Layout", () => {
             cam = MainCamera(5);
             cam.gameObject.AddComponent<CameraAspectFitter>();
             square = Obj("Square").AddComponent<Camera>();
@@ -124,7 +125,7 @@ public class HelperJobTests : GameTest {
         Camera cam = null;
         RawImage image = null;
         RenderToTextureScript render = null;
-        EngineHost.LoadScene("Preview", () => {
+        LoadScene("Preview", () => {
             cam = Obj("PreviewCamera").AddComponent<Camera>();
             cam.clearFlags = CameraClearFlags.Depth;
             image = Obj("Image").AddComponent<RawImage>();
@@ -161,7 +162,7 @@ public class HelperJobTests : GameTest {
     public void Job23_Rope_FallsWhenEnabledAndReturnsToItsPoseWhenDisabled() {
         Transform rope = null, last = null;
         Rigidbody[] links = new Rigidbody[2];
-        EngineHost.LoadScene("Rope", () => {
+        LoadScene("Rope", () => {
             rope = Obj("Rope", null, 0, 5).transform;
             Obj("Anchor", rope);
             for (int i = 0; i < 2; i++) {
@@ -195,7 +196,7 @@ public class HelperJobTests : GameTest {
         ParticleSystem sparks = null;
         var gradient = new Gradient();
         gradient.SetKeys(new[] { new GradientColorKey(Color.red, 0) }, new[] { new GradientAlphaKey(1, 0) });
-        EngineHost.LoadScene("Effects", () => {
+        LoadScene("Effects", () => {
             timed = Obj("Timed").AddComponent<destroyMe>();
             timed.deathtimer = 0.5f;
             sparks = Obj("Sparks").AddComponent<ParticleSystem>();
@@ -219,7 +220,7 @@ public class HelperJobTests : GameTest {
         SceneSingleton one = null, two = null;
         GameObject root = null;
         BoxCollider target = null;
-        EngineHost.LoadScene("MainLevel", () => {
+        LoadScene("MainLevel", () => {
             MainCamera(8);
             item = Obj("Item").AddComponent<Marker>();
             root = Obj("Root");
@@ -256,7 +257,7 @@ public class HelperJobTests : GameTest {
         GameObjectUtils.SetLayerRecursively(root, 9);
         Assert.Equal((9, 0, 0), (first.gameObject.layer, root.transform.GetChild(0).gameObject.layer, root.transform.GetChild(0).GetChild(0).gameObject.layer));
 
-        EngineHost.PointerMove(Camera.main.WorldToScreenPoint(new Vector3(2, 2, 0)));
+        PointerMove(Camera.main.WorldToScreenPoint(new Vector3(2, 2, 0)));
         Frames(1);
         Assert.Same(target, RaycastHelper.RayCast(Camera.main, ~0).collider);
         Assert.Null(RaycastHelper.RayCast(new Vector3(0, 0, -5), new Vector3(0, 0, 1), ~0).collider);
@@ -274,19 +275,19 @@ public class HelperJobTests : GameTest {
     [Fact]
     public void Job26_TweenDemos_CubesYoyoTwoUnitsAndSequenceMovesRollsSquashesAndComesBack() {
         Transform a = null, b = null, t = null;
-        EngineHost.LoadScene("Tweens", () => {
+        LoadScene("Tweens", () => {
             var basics = Obj("Basics").AddComponent<Basics>();
-            basics.cubeA = a = Obj("CubeA").transform;
+            basics.cubeA = a = Obj("CubeA", null, 1, 1, 0).transform;
             basics.cubeB = b = Obj("CubeB", null, 1, 0, 0).transform;
             Obj("Sequences").AddComponent<Sequences>().target = t = Obj("Target").transform;
         });
         Frames(60);
-        AssertNear(new Vector3(-2, 2, 0), a.position, 0.1f);
+        AssertNear(new Vector3(-1, 3, 0), a.position, 0.1f);
         AssertNear(new Vector3(-1, 2, 0), b.position, 0.1f);
         AssertNear(new Vector3(3, 2, 0), t.position, 0.1f);
         Assert.Equal(135f, t.eulerAngles.y, 0);
         Frames(60);
-        AssertNear(Vector3.zero, a.position, 0.1f);
+        AssertNear(new Vector3(1, 1, 0), a.position, 0.1f);
         AssertNear(new Vector3(1, 0, 0), b.position, 0.1f);
         AssertNear(new Vector3(4, 2, 0), t.position, 0.1f);
         Assert.Equal(0.2f, t.localScale.y, 1);

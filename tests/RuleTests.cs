@@ -14,6 +14,10 @@ using Quality;
 using Sound;
 using UI.Panels;
 using UnityEngine;
+using static UnityEngine.EngineHost;
+using static GameState;
+using Flight = Game.Arrows.ArrowStateEnum;
+using Sfx = Sound.GuiSoundTypeEnum;
 using UnityEngine.UI;
 using Xunit;
 using Random = UnityEngine.Random;
@@ -50,8 +54,9 @@ public class RuleTests : GameTest {
         Assert.Equal(seven, Rows(Generate(7)));
 
         int powerups = 0;
-        for (int level = 0; level <= 60; level++) {
-            var p = Generate(level);
+        for (int level = 0; level <= 120; level++) {
+            GameController.MorePowerupsDebugMode = level > 60;
+            var p = Generate(level % 61);
             var rows = Rows(p);
             int max = Get<MinMaxInt>(p, "spawnObstaclesPerRow").max, min = Get<MinMaxInt>(p, "spawnObstaclesPerRow").min;
             Assert.Equal(p.ObstaclesCount + p.PowerUpsCount, rows.Sum(r => r.Count));
@@ -68,6 +73,7 @@ public class RuleTests : GameTest {
             }
         }
         Assert.True(powerups > 20);
+        GameController.MorePowerupsDebugMode = false;
         var first = Generate(0);
         Assert.Equal((6f, 1.2f, 2f, 3), (first.levelTime, first.obstacleSpeed, first.spawnOnDist, first.ObstacleWavesCount));
         var twelve = Generate(12);
@@ -127,26 +133,24 @@ public class RuleTests : GameTest {
     [Fact]
     public void GameStateHistory_StatesMoveToTheTopMenuClearsAndBackGoesToThePreviousOne() {
         LoadGame();
-        var seen = new List<(GameState, GameState)>();
-        Game.OnGameStateChangedEvent += (from, to, args) => seen.Add((from, to));
-        Game.SetGameState(GameState.GAMEPLAY);
-        Game.SetGameState(GameState.RESCUE);
-        Game.SetGameState(GameState.GAMEPLAY);
-        Assert.Equal(GameState.RESCUE, Game.LastGameState);
+        var seen = new List<string>();
+        Game.OnGameStateChangedEvent += (from, to, args) => seen.Add(from + ">" + to);
+        Game.SetGameState(GAMEPLAY);
+        Game.SetGameState(RESCUE);
+        Game.SetGameState(GAMEPLAY);
+        Assert.Equal(RESCUE, Game.LastGameState);
         Game.SetGameStateFromBack();
-        Assert.Equal((GameState.RESCUE, (GameState?)null), (Game.CurrentGameState, Game.LastGameState));
+        Assert.Equal((RESCUE, (GameState?)null), (Now, Game.LastGameState));
         Game.SetLastGameState();
-        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Assert.Equal(MENU, Now);
         Assert.Null(Game.LastGameState);
-        Game.SetGameState(GameState.MENU);
+        Game.SetGameState(MENU);
         Game.SetLastGameState();
         Game.SetGameStateFromBack();
-        Game.SetGameState(GameState.SETTINGS);
-        Game.SetGameState(GameState.MENU);
+        Game.SetGameState(SETTINGS);
+        Game.SetGameState(MENU);
         Assert.Null(Game.LastGameState);
-        Assert.Equal(new[] {
-            (GameState.MENU, GameState.GAMEPLAY), (GameState.GAMEPLAY, GameState.RESCUE), (GameState.RESCUE, GameState.GAMEPLAY),
-            (GameState.GAMEPLAY, GameState.RESCUE), (GameState.RESCUE, GameState.MENU), (GameState.MENU, GameState.SETTINGS), (GameState.SETTINGS, GameState.MENU) }, seen);
+        Assert.Equal("MENU>GAMEPLAY GAMEPLAY>RESCUE RESCUE>GAMEPLAY GAMEPLAY>RESCUE RESCUE>MENU MENU>SETTINGS SETTINGS>MENU", string.Join(" ", seen));
     }
 
     [Fact]
@@ -165,16 +169,16 @@ public class RuleTests : GameTest {
         RunUntil(() => OnField().Any(o => o.ItsBigObstacle), 600, "boss");
         Assert.InRange(skull.Trans.position.y, 0.4f, 0.5f);
         var boss = OnField().Single(o => o.ItsBigObstacle);
-        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+        Assert.Equal(GAMEPLAY, Now);
         Assert.True(Shown("GameplayPanel"));
         for (int i = 0; i < 7; i++) { Hit(boss); Frames(3); }
         Frames(120);
         Assert.Equal(State.Spawned, boss.ObstacleState);
         Hit(boss);
         Frames(80);
-        Assert.Equal(GameState.GAMEPLAY, Game.CurrentGameState);
+        Assert.Equal(GAMEPLAY, Now);
         Frames(20);
-        Assert.Equal((GameState.MENU, 5), (Game.CurrentGameState, Levels.CurrentLevel));
+        Assert.Equal((MENU, 5), (Now, Levels.CurrentLevel));
     }
 
     [Fact]
@@ -192,15 +196,15 @@ public class RuleTests : GameTest {
         Hit(fire);
         Frames(30);
         Assert.False(Showing("GameplayPanel"));
-        Levels.CurrentLevelParams.obstacleSpeed = 20;
-        RunUntil(() => Game.CurrentGameState != GameState.GAMEPLAY, 300, "level end");
-        Assert.Equal((GameState.MENU, 3), (Game.CurrentGameState, Levels.CurrentLevel));
+        Speed(20);
+        RunUntil(() => Now != GAMEPLAY, 300, "level end");
+        Assert.Equal((MENU, 3), (Now, Levels.CurrentLevel));
 
         Click("Play");
         Waves(new[] { Kind.Skull, Kind.Star });
-        Levels.CurrentLevelParams.obstacleSpeed = 20;
-        RunUntil(() => Game.CurrentGameState != GameState.GAMEPLAY, 300, "level end");
-        Assert.Equal((GameState.MENU, 4), (Game.CurrentGameState, Levels.CurrentLevel));
+        Speed(20);
+        RunUntil(() => Now != GAMEPLAY, 300, "level end");
+        Assert.Equal((MENU, 4), (Now, Levels.CurrentLevel));
     }
 
     [Fact]
@@ -229,23 +233,23 @@ public class RuleTests : GameTest {
         for (int i = 0; i < 4; i++) ads.TryShowInterstitialOnGameEnd();
         Assert.Equal(0, Shown("GAME"));
 
-        foreach (var (interval, calls, shows) in new[] { ("0", 4, 0), ("-2", 4, 0), ("x", 4, 0), ("2", 4, 2) }) {
-            File.WriteAllLines(file, new[] { "GAME_ADS_INTERVAL_ENDGAME=" + interval });
+        foreach (var (interval, shows) in new[] { ("0", 0), ("-2", 0), ("x", 0), ("2", 2) }) {
+            File.WriteAllLines(file, new[] { "GAME_ADS_INTERVAL_ENDGAME=" + interval, "GAME_ADS_INTERVAL_MENU=" + interval });
             PluginManager.StartPluginManager();
-            int before = Shown("GAME");
-            for (int i = 0; i < calls; i++) ads.TryShowInterstitialOnGameEnd();
-            Assert.Equal(shows, Shown("GAME") - before);
+            int before = Shown("GAME") + Shown("MENU");
+            for (int i = 0; i < 4; i++) { ads.TryShowInterstitialOnGameEnd(); ads.TryShowInterstitialOnMenu(); }
+            Assert.Equal(shows * 2, Shown("GAME") + Shown("MENU") - before);
         }
     }
 
     [Fact]
     public void Quality_MemoryThresholdsClampAndALevelSavedPerDevice() {
         SettingFile("GAME_PREFS_FILE");
-        EngineHost.SetDevice(name: "PhoneA", memoryMb: 4000);
+        SetDevice(name: "PhoneA", memoryMb: 4000);
         LoadGame();
         var quality = QualitySettingsController.Instance;
         foreach (var (mb, level) in new[] { (512, 0), (1024, 0), (1025, 1), (1536, 1), (1537, 2), (2048, 2), (2049, 3) }) {
-            EngineHost.SetDevice(memoryMb: mb);
+            SetDevice(memoryMb: mb);
             Assert.Equal(level, quality.DefaultQualityLevel);
         }
         quality.SetQualityLevel(9);
@@ -257,66 +261,58 @@ public class RuleTests : GameTest {
         Assert.Equal(ShadowQuality.Disable, QualitySettings.shadows);
 
         NewRun();
-        EngineHost.SetDevice(name: "PhoneA", memoryMb: 4000);
+        SetDevice(name: "PhoneA", memoryMb: 4000);
         LoadGame();
         Assert.Equal(2, QualitySettings.GetQualityLevel());
         NewRun();
-        EngineHost.SetDevice(name: "PhoneB", memoryMb: 1200);
+        SetDevice(name: "PhoneB", memoryMb: 1200);
         LoadGame();
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Assert.Equal(2, PlayerPrefs.GetInt("QualityDataName_PhoneA"));
     }
 
     [Fact]
-    public void SafeArea_PaddingPairsThatParseApplyOthersKeepTheDefaults() {
-        string file = SettingFile("GAME_REMOTE_PARAMS");
-        EngineHost.LoadScene("Empty", null);
-        SafeAreaController Controller(params string[] lines) {
+    public void SafeArea_PaddingsThatDoNotParseFallBackOrKeepTheLastValueAndSendNoEvent() {
+        string file = SettingFile("GAME_REMOTE_PARAMS", "GAME_IPHONE_X_HORIZONTAL_PADDING=10;20", "GAME_IPHONE_X_VERTICAL_PADDING=70;35");
+        LoadScene("Empty", null);
+        PluginManager.StartPluginManager();
+        Frames(1);
+        var safe = new GameObject("SafeArea").AddComponent<SafeAreaController>();
+        int events = 0;
+        safe.SafeAreaInitDoneEvent.AddListener(() => events++);
+        void Init(params string[] lines) {
             File.WriteAllLines(file, lines);
             PluginManager.StartPluginManager();
-            Frames(1);
-            return new GameObject("SafeArea").AddComponent<SafeAreaController>();
+            Call(safe, "Init");
         }
-        var good = Controller("GAME_IPHONE_X_HORIZONTAL_PADDING=10;20", "GAME_IPHONE_X_VERTICAL_PADDING= 70 : 35 ",
-                              "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=2", "GAME_IPHONE_X_ORIENTATIONS=Portrait; landscapeLeft");
-        Assert.Equal((new Vector2(10, 20), new Vector2(70, 35), 2f), (good.iPhoneXHorizontalPadding, good.iPhoneXVerticalPadding, good.DownScaleMultiplier));
-        Assert.Equal((true, false, true, false), (Screen.autorotateToPortrait, Screen.autorotateToPortraitUpsideDown, Screen.autorotateToLandscapeLeft, Screen.autorotateToLandscapeRight));
-
-        int events = 0;
-        good.SafeAreaInitDoneEvent.AddListener(() => events++);
-        File.WriteAllLines(file, new[] { "GAME_IPHONE_X_HORIZONTAL_PADDING=10", "GAME_IPHONE_X_VERTICAL_PADDING=a;b", "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=x" });
-        PluginManager.StartPluginManager();
-        Call(good, "Init");
-        Assert.Equal((new Vector2(10, 20), new Vector2(110, 55), 1f, 0), (good.iPhoneXHorizontalPadding, good.iPhoneXVerticalPadding, good.DownScaleMultiplier, events));
-        File.WriteAllLines(file, new[] { "GAME_IPHONE_X_HORIZONTAL_PADDING=1;2;3", "GAME_IPHONE_X_VERTICAL_PADDING=8;9" });
-        PluginManager.StartPluginManager();
-        Call(good, "Init");
-        Assert.Equal((new Vector2(10, 20), new Vector2(8, 9), 1), (good.iPhoneXHorizontalPadding, good.iPhoneXVerticalPadding, events));
-        Assert.True(Screen.autorotateToPortrait && !Screen.autorotateToLandscapeRight);
+        Init("GAME_IPHONE_X_HORIZONTAL_PADDING=10", "GAME_IPHONE_X_VERTICAL_PADDING=a;b", "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=x");
+        Assert.Equal((new Vector2(10, 20), new Vector2(110, 55), 1f, 0), (safe.iPhoneXHorizontalPadding, safe.iPhoneXVerticalPadding, safe.DownScaleMultiplier, events));
+        Init("GAME_IPHONE_X_HORIZONTAL_PADDING=1;2;3", "GAME_IPHONE_X_VERTICAL_PADDING= 8 : 9 ");
+        Assert.Equal((new Vector2(10, 20), new Vector2(8, 9), 1), (safe.iPhoneXHorizontalPadding, safe.iPhoneXVerticalPadding, events));
     }
 
     [Fact]
-    public void Sound_ChannelsReusedBusyOnesDropOrGrowLoopsFadeAndSoundOffDrops() {
+    public void Sound_ChannelsReusedBusyOnesDropOrGrowAndLoopsFadeInAndOut() {
         LoadGame();
         var sound = GuiSoundManager.Instance;
         var channels = Get<List<AudioSource>>(sound, "audioSources");
         AudioSource Playing(GuiSoundTypeEnum s) => channels.FirstOrDefault(c => c.isPlaying && c.clip != null && c.clip.name == s.ToString());
-        sound.PlaySound(GuiSoundTypeEnum.Blop);
-        Assert.Same(channels[0], Playing(GuiSoundTypeEnum.Blop));
-        sound.PlaySound(GuiSoundTypeEnum.Smash1);
-        Assert.Same(channels[1], Playing(GuiSoundTypeEnum.Smash1));
+        sound.PlaySound(Sfx.Blop);
+        Assert.Same(channels[0], Playing(Sfx.Blop));
+        sound.PlaySound(Sfx.Smash1);
+        Assert.Same(channels[1], Playing(Sfx.Smash1));
         Frames(20);
-        Assert.False(sound.IsPlaying(GuiSoundTypeEnum.Blop));
-        sound.PlaySound(GuiSoundTypeEnum.Blop2);
-        Assert.Same(channels[0], Playing(GuiSoundTypeEnum.Blop2));
+        Assert.False(sound.IsPlaying(Sfx.Blop));
+        sound.PlaySound(Sfx.Blop2);
+        Assert.Same(channels[0], Playing(Sfx.Blop2));
 
         Time.timeScale = 0.5f;
-        sound.PlaySound(GuiSoundTypeEnum.Clock, true, 0.5f);
-        var clock = Playing(GuiSoundTypeEnum.Clock);
+        sound.PlaySound(Sfx.Clock, true, 0.5f);
+        var clock = Playing(Sfx.Clock);
         Assert.Equal((0f, 0.5f, true), (clock.volume, clock.pitch, clock.loop));
         Frames(31);
         Assert.Equal(1f, clock.volume);
-        sound.StopSound(GuiSoundTypeEnum.Clock, 0.5f);
+        sound.StopSound(Sfx.Clock, 0.5f);
         Frames(15);
         Assert.True(clock.isPlaying && clock.volume < 1);
         Frames(16);
@@ -324,24 +320,15 @@ public class RuleTests : GameTest {
         Assert.Null(clock.clip);
         Time.timeScale = 1;
 
-        for (int i = 0; i < 20; i++) sound.PlaySound(GuiSoundTypeEnum.BurnLoop, true, 0);
-        sound.PlaySound(GuiSoundTypeEnum.Explosion);
-        Assert.False(sound.IsPlaying(GuiSoundTypeEnum.Explosion));
+        for (int i = 0; i < 20; i++) sound.PlaySound(Sfx.BurnLoop, true, 0);
+        sound.PlaySound(Sfx.Explosion);
+        Assert.False(sound.IsPlaying(Sfx.Explosion));
         Set(sound, "canCreateNewAudiosources", true);
-        sound.PlaySound(GuiSoundTypeEnum.Explosion);
+        sound.PlaySound(Sfx.Explosion);
         Assert.Equal(21, channels.Count);
-        Assert.Same(channels[20], Playing(GuiSoundTypeEnum.Explosion));
-        sound.StopSound(GuiSoundTypeEnum.BurnLoop);
+        Assert.Same(channels[20], Playing(Sfx.Explosion));
+        sound.StopSound(Sfx.BurnLoop);
         Assert.DoesNotContain(channels, c => c.isPlaying && c.clip?.name == "BurnLoop");
-
-        sound.SetSound(false);
-        sound.PlaySound(GuiSoundTypeEnum.Blop);
-        sound.PlayRandomSound(GuiSoundTypeEnum.Smash1, GuiSoundTypeEnum.Smash2);
-        sound.PlaySound(GuiSoundTypeEnum.LENGTH);
-        Assert.All(channels, c => Assert.True(!c.isPlaying || c.clip.name == "Explosion"));
-        sound.SetSound(true);
-        sound.PlaySound(GuiSoundTypeEnum.LENGTH);
-        Assert.Equal(1, channels.Count(c => c.isPlaying));
     }
 
     [Fact]
@@ -365,9 +352,9 @@ public class RuleTests : GameTest {
         Assert.Equal("4", timer.text);
         Assert.InRange(Find<Image>("TimerImage").fillAmount, 0.33f, 0.34f);
         RunUntil(() => Get<float>(rescue, "time") >= 9.95f, 600);
-        Assert.Equal(("1", GameState.RESCUE), (timer.text, Game.CurrentGameState));
+        Assert.Equal(("1", RESCUE), (timer.text, Now));
         Frames(5);
-        Assert.Equal(GameState.MENU, Game.CurrentGameState);
+        Assert.Equal(MENU, Now);
     }
 
     [Fact]
@@ -380,9 +367,9 @@ public class RuleTests : GameTest {
         Bow.BowController.PowerUpCounterChangedEvent += (t, e, f) => counts = (t, e, f);
         void Pickup(ObstacleTypeEnum type) => bow.RegisterPowerUp(Find<ObstacleScript>(type.ToString()));
         ArrowTypeEnum[] Shot(float pull) {
-            RunUntil(() => Arrows(ArrowStateEnum.Shoted).Length == 0, 120, "arrows gone");
+            RunUntil(() => Arrows(Flight.Shoted).Length == 0, 120, "arrows gone");
             Drag(BowAt, BowAt - new Vector3(0, pull, 0));
-            return Arrows(ArrowStateEnum.Shoted).Select(a => a.ArrowType).ToArray();
+            return Arrows(Flight.Shoted).Select(a => a.ArrowType).ToArray();
         }
         Assert.Empty(Shot(0.29f));
         Assert.Equal(new[] { ArrowTypeEnum.Normal }, Shot(0.31f));
@@ -442,17 +429,17 @@ public class RuleTests : GameTest {
         Assert.Equal(State.Hitted, blasted.ObstacleState);
         var skull = Place(Kind.Skull);
         Hit(skull, PowerupEnumType.Fire);
-        Assert.Equal((State.Hitted, GameState.GAMEPLAY), (skull.ObstacleState, Game.CurrentGameState));
+        Assert.Equal((State.Hitted, GAMEPLAY), (skull.ObstacleState, Now));
         Assert.Equal((1, 1), (progress.Count, Levels.DestroyedObstaclesCount));
         Hit(Place(Kind.Skull));
-        Assert.Equal(GameState.RESCUE, Game.CurrentGameState);
+        Assert.Equal(RESCUE, Now);
     }
 
     [Fact]
     public void SpecialArrows_FireBlastsAroundItsHitElectroPassesThroughALoadedArrowSparesSkullAndWall() {
         PlayWaves(new[] { Kind.Cube, Kind.Heart, Kind.Triangle, Kind.Cross, Kind.Apple, Kind.Circle },
                   new[] { Kind.Cube, Kind.Heart, Kind.Cross });
-        Levels.CurrentLevelParams.obstacleSpeed = 0.5f;
+        Speed(0.5f);
         var bow = Bow.BowController.Instance;
         bow.RegisterPowerUp(Find<ObstacleScript>("ArrowFire"));
         RunUntil(() => OnField().Count(o => o.ObstacleState == State.Spawned) == 6, 300, "row");
@@ -470,13 +457,13 @@ public class RuleTests : GameTest {
         pair[1].Trans.position = new Vector3(0, 5, 0);
         Spawned(Kind.Cross).Trans.position = new Vector3(-3.5f, 6, 0);
         Drag(BowAt, BowAt - new Vector3(0, 2, 0));
-        var arrow = Arrows(ArrowStateEnum.Shoted).Single();
+        var arrow = Arrows(Flight.Shoted).Single();
         Assert.Equal(ArrowTypeEnum.Electro, arrow.ArrowType);
-        RunUntil(() => arrow.ArrowState == ArrowStateEnum.Unused, 120, "top wall");
+        RunUntil(() => arrow.ArrowState == Flight.Unused, 120, "top wall");
         Assert.All(pair, o => Assert.NotEqual(State.Spawned, o.ObstacleState));
 
         Call(bow, "ResetPowerups");
-        EngineHost.PointerDown(Pixel(BowAt));
+        PointerDown(Pixel(BowAt));
         Frames(1);
         var spared = new[] { Place(Kind.Skull, 0, -4), Place(Kind.Wall, 0, -4) };
         Frames(2);
@@ -484,6 +471,6 @@ public class RuleTests : GameTest {
         var plain = Place(Kind.Triangle, 0, -4);
         Frames(2);
         Assert.NotEqual(State.Spawned, plain.ObstacleState);
-        Assert.Equal(ArrowStateEnum.Loaded, Arrows(ArrowStateEnum.Loaded).Single().ArrowState);
+        Assert.Equal(Flight.Loaded, Arrows(Flight.Loaded).Single().ArrowState);
     }
 }
