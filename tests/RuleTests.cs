@@ -182,6 +182,21 @@ public class RuleTests : GameTest {
     }
 
     [Fact]
+    public void ObstacleField_RestartReleasesObstaclesHookedOnAnArrowThatAnotherOneHolds() {
+        LoadGameAt(3);
+        Click("Play");
+        ObstacleScript hooked = Place(Kind.Cube), holder = Place(Kind.Heart, 2);
+        Get<List<ObstacleScript>>(ObstacleController.Instance, "itemsOnGame").AddRange(new[] { hooked, holder });
+        var arrow = ArrowController.Instance.GetArrow(ArrowTypeEnum.Normal);
+        hooked.HookUp(arrow.Trans, Vector3.zero);
+        Get<List<ObstacleScript>>(arrow, "hookedObstacles").Add(hooked);
+        holder.CatchArrow(arrow);
+        Game.ResetGame();
+        Assert.Empty(OnField());
+        Assert.Equal(Flight.Unused, arrow.ArrowState);
+    }
+
+    [Fact]
     public void ObstacleField_GoodPowerupsHoldTheLevelEndBadOnesDoNotAndNoneIsLostThroughTheBottom() {
         LoadGameAt(2);
         Click("Play");
