@@ -162,6 +162,9 @@ static class Program {
             Console.WriteLine($"  arrow {a.name} {a.ArrowType} {a.ArrowState} at {At(a.Trans.position)}");
         foreach (var o in roots.SelectMany(r => r.GetComponentsInChildren<ObstacleScript>()).Where(o => o.ObstacleState != ObstacleStateEnum.Unused))
             Console.WriteLine($"  obstacle {Kind(o)} {o.ObstacleState} at {At(o.Trans.position)}");
+        var effects = ParticleController.Instance.GetComponentInChildren<ParticleSystem>(true).main;
+        Console.WriteLine($"  quality {Quality.QualitySettingsController.Instance.QualityLevelType}: background drift"
+                          + $" {(roots.Single(r => r.name == "BackgroundElements").activeSelf ? "on" : "off")}, effects up to {effects.maxParticles} particles");
         var sounds = GuiSoundManager.Instance.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying)
             .Select(s => s.clip.name + (s.loop ? " (loop)" : "") + (s.pitch != 1 ? $" (pitch {s.pitch:0.##})" : ""));
         Console.WriteLine("  sounds: " + (sounds.Any() ? string.Join(", ", sounds) : "none"));
@@ -173,7 +176,7 @@ static class Program {
     static string Contents(GameObject panel) {
         var parts = new List<string>();
         foreach (var c in panel.GetComponentsInChildren<Component>()) {
-            if (c is Text t && t.text.Length > 0) parts.Add($"{t.name} \"{t.text.Replace("\n", " ")}\"");
+            if (c is Text t && t.text.Length > 0) parts.Add($"{t.name} \"{t.text.Replace("\n", " ")}\"" + (t.color.a < 0.995f ? $" (alpha {t.color.a:0.00})" : ""));
             else if (c is Image i && c.GetComponent<Selectable>() == null) parts.Add($"{i.name} {i.fillAmount * 100:0}%");
             else if (c is RawImage r) parts.Add($"{r.name} {(r.GetComponent<RenderToTextureScript>().isRendering ? "showing the 3D preview" : "blank")}");
             else if (c is InputField f) parts.Add($"{f.name} \"{f.text}\"");

@@ -384,28 +384,18 @@ public class GameJobTests : GameTest {
         SetDevice(name: "Tablet", memoryMb: 1500);
         LoadGame();
         var title = Find<Text>("QualityName");
-        Assert.Equal(("MEDIUM", 1, 60), (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate));
-        var fancy = new GameObject("Fancy").AddComponent<QualityObjectActivator>();
-        fancy.objectSettings[0].enableStatusOnAndroid = false;
-        var effects = new GameObject("Effects");
-        var sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
-        sparks.transform.SetParent(effects.transform, false);
-        var main = sparks.main;
-        main.maxParticles = 300;
-        effects.AddComponent<QualityParticlesLimiter>().particlesSettings = new[] {
-            new QualityParticlesLimiter.ParticlesSettings { maxParticles = 0 }, new QualityParticlesLimiter.ParticlesSettings { maxParticles = 50, rateOverTime = 5 } };
-        Frames(1);
-        Assert.Equal((50, true, 5f), (sparks.main.maxParticles, sparks.emission.enabled, sparks.emission.rateOverTime.constant));
+        var drift = Find<Transform>("BackgroundElements").gameObject;
+        var effects = ParticleController.Instance.GetComponentsInChildren<ParticleSystem>(true);
+        (string, int, int, bool, int, float) Seen() =>
+            (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate, drift.activeSelf, effects[0].main.maxParticles, effects[0].emission.rateOverTime.constant);
+        Assert.Equal(("MEDIUM", 1, 60, true, 50, 10f), Seen());
+        Assert.All(effects, e => Assert.Equal(50, e.main.maxParticles));
 
         Click("Quality");
-        Assert.Equal(("LOW", 0, 30), (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate));
-        Assert.False(fancy.gameObject.activeSelf);
-        Assert.Equal((0, false), (sparks.main.maxParticles, sparks.emission.enabled));
+        Assert.Equal(("LOW", 0, 30, false, 20, 5f), Seen());
         Assert.Equal(0, PlayerPrefs.GetInt("QualityDataName_Tablet", -1));
         Click("Quality");
-        Assert.Equal(("ULTRA", 3, 60), (title.text, QualitySettings.GetQualityLevel(), Application.targetFrameRate));
-        Assert.True(fancy.gameObject.activeSelf);
-        Assert.Equal((300, true), (sparks.main.maxParticles, sparks.emission.enabled));
+        Assert.Equal(("ULTRA", 3, 60, true, 200, 40f), Seen());
         Click("Quality");
         Assert.Equal("HIGH", title.text);
     }
@@ -610,9 +600,10 @@ public class GameJobTests : GameTest {
         var prewarmed = elements.Where(e => e.position.y < 20).ToList();
         Assert.Equal(5, prewarmed.Count);
         Assert.All(prewarmed, e => Assert.True(Math.Abs(e.position.x) <= 5 && Math.Abs(e.position.y) <= 6.6f));
-        var start = prewarmed.Select(e => (e.position.y, e.eulerAngles.z)).ToList();
+        var start = prewarmed.Select(e => (e.position.y, e.eulerAngles.z, e.position.x)).ToList();
         Frames(60);
         Assert.All(prewarmed.Zip(start), p => Assert.InRange(p.Second.y - p.First.position.y, 0.4f, 1.6f));
+        Assert.All(prewarmed.Zip(start), p => Assert.Equal(p.Second.x, p.First.position.x, 3));
         Assert.Contains(prewarmed.Zip(start), p => Math.Abs(p.First.eulerAngles.z - p.Second.Item2) > 0.1f);
         Frames(40);
         Assert.Contains(elements, e => e.position.y > 9 && e.position.y <= 11 && !prewarmed.Contains(e));

@@ -73,6 +73,13 @@ public class HelperJobTests : GameTest {
         Assert.Equal(1f, label.color.a, 3);
         pulse.StartPulse();
         Frames(30);
+        pulse.StopPulse(false);
+        Frames(15);
+        // A restart while it fades back pulses from the full alpha again.
+        pulse.StartPulse();
+        Frames(120);
+        Assert.InRange(label.color.a, 0.95f, 1f);
+        Frames(30);
         pulse.StopPulse(true);
         Assert.Equal(1f, label.color.a);
     }

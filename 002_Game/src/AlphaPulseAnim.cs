@@ -22,7 +22,7 @@ public class AlphaPulseAnim : MonoBehaviour
 
     public void StartPulse()
     {
-        pulseTween?.Kill();
+        StopPulse(true);
         pulseTween = graphic.DOFade(0, pulseDuration).SetEase(ease).SetLoops(-1, LoopType.Yoyo);
     }
 

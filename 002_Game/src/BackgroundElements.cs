@@ -142,8 +142,8 @@ public class BackgroundElements : MonoBehaviour {
         }
 
         public void UpdateAnim() {
-            // Falls along its own local Y, so the path tilts as the object rotates.
-            trans.Translate(0, -1 * Time.smoothDeltaTime * moveSpeed, 0);
+            // Falls straight down in world space, so the spin does not bend the path.
+            trans.Translate(0, -1 * Time.smoothDeltaTime * moveSpeed, 0, Space.World);
             trans.Rotate(0, 0, Time.smoothDeltaTime * rotateSpeed);
 
             // Passing the bottom bound hands the element back to the pool through the release
