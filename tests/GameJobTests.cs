@@ -9,7 +9,6 @@ using Game.LevelController;
 using Obstacles;
 using Kind = Obstacles.ObstacleTypeEnum;
 using State = Obstacles.ObstacleStateEnum;
-using Quality;
 using Sound;
 using UnityEngine;
 using static UnityEngine.EngineHost;
