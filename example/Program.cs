@@ -16,7 +16,7 @@ using UnityEngine.UI;
 
 static class Program {
     const string Usage = "commands: frames N | press X Y | drag X Y | release | click NAME | type NAME TEXT | hold NAME | unhold NAME"
-                         + " | key escape | pause | resume | show   (screen pixels, origin bottom-left; # starts a comment)";
+                         + " | key escape [FRAMES] | pause | resume | show   (screen pixels, origin bottom-left; # starts a comment)";
 
     static int tripleShots, electroArrows, fireArrows, combo;
 
@@ -68,7 +68,7 @@ static class Program {
             case "key":
                 if (Arg(w, 1) != "escape") throw new FormatException();
                 EngineHost.KeyDown(KeyCode.Escape);
-                EngineHost.RunFrame();
+                EngineHost.RunFrames(w.Length > 2 ? int.Parse(w[2]) : 1);
                 EngineHost.KeyUp(KeyCode.Escape);
                 break;
             case "pause": EngineHost.SetApplicationPaused(true); break;
@@ -150,6 +150,8 @@ static class Program {
                           + $" level {levels.CurrentLevel + 1}{(game.IsGameStarted ? $", destroyed {levels.DestroyedObstaclesCount} of {levels.ObstaclesCount}" : "")},"
                           + $" saved level {(PlayerPrefs.HasKey("LevelIndexData") ? (PlayerPrefs.GetInt("LevelIndexData") + 1).ToString() : "none")}");
         foreach (var panel in GameScene.Panels.Where(p => p.activeInHierarchy)) Console.WriteLine($"  {panel.name}: {Contents(panel)}");
+        var canvas = GameScene.Panels.First().GetComponentInParent<CanvasScaler>().referenceResolution;
+        Console.WriteLine($"  canvas reference {canvas.x:0}x{canvas.y:0}");
 
         var bow = BowController.Instance;
         float angle = bow.transform.eulerAngles.z > 180 ? bow.transform.eulerAngles.z - 360 : bow.transform.eulerAngles.z;
