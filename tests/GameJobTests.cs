@@ -1,6 +1,7 @@
 // Jobs 1-19: the game as a player meets it, in the scene example/ builds, driven by frames and input.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Bow;
@@ -29,9 +30,27 @@ public class GameJobTests : GameTest {
     [Fact]
     public void Job01_GameFlow_PlayEscapeLossRestartAndCloseMoveStatesAndPanels() {
         LoadGame();
+        var popup = new GameObject("Popup");
+        popup.AddComponent<RectTransform>();
+        var popupAnim = popup.AddComponent<UI.UiPanelAnim>();
+        Set(popupAnim, "showOnStates", new List<GameState>());
+        Set(Get<object>(popupAnim, "showParams"), "alwaysFromBeginning", true);
+        var ok = new GameObject("PopupOK").AddComponent<Button>();
+        ok.transform.SetParent(popup.transform, false);
+        ok.gameObject.AddComponent<UI.Buttons.EscapeButtonHandler>();
+        int oks = 0;
+        ok.onClick.AddListener(() => oks++);
         Frames(30);
         Assert.Equal(MENU, Now);
         Assert.True(Shown("MenuPanel") && !Shown("GameplayPanel") && !Shown("RescuePanel"));
+        popupAnim.Show();
+        Frames(40);
+        Assert.True(popupAnim.IsShowed && popup.activeSelf && ok.interactable);
+        KeyDown(KeyCode.Escape);
+        Frames(5);
+        KeyUp(KeyCode.Escape);
+        Assert.Equal(1, oks);
+        popupAnim.Hide(true);
         Click("Play");
         Frames(60);
         Assert.Equal(GAMEPLAY, Now);
@@ -215,8 +234,17 @@ public class GameJobTests : GameTest {
         receiver.OnHitted = new UnityEngine.Events.UnityEvent();
         receiver.OnHitted.AddListener(() => heard++);
 
+        RunUntil(() => OnField().Length > 0, 300, "cube");
+        PointerDown(Pixel(BowAt));
+        Frames(1);
+        var loaded = Arrows(Flight.Loaded).Single();
+        loaded.OnTriggerEnter(OnField().Single(o => o.ObstacleState == State.WaitingForShow).GetComponentInChildren<Collider>(true));
+        Assert.Equal(Flight.Loaded, loaded.ArrowState);
+        PointerUp();
         var cube = Spawned(Kind.Cube);
         cube.Trans.position = new Vector3(0.7f, cube.Trans.position.y, 0);
+        var debris = new GameObject("Debris") { layer = LayerMask.NameToLayer("Obstacle") };
+        debris.AddComponent<BoxCollider>().isTrigger = true;
         ShootAt(new Vector3(0, 10, 0));
         RunUntil(() => cube.ObstacleState == State.Hooked, 60, "hook");
         var arrow = Arrows(Flight.Shoted).Single();
@@ -249,6 +277,13 @@ public class GameJobTests : GameTest {
         var taken = Enumerable.Range(0, 21).Select(_ => ArrowController.Instance.GetArrow(ArrowTypeEnum.Fire)).ToList();
         Assert.Equal(21, taken.Distinct().Count());
         Assert.All(taken, a => Assert.Equal(ArrowTypeEnum.Fire, a.ArrowType));
+        var flames = taken[0].GetComponentInChildren<ParticleSystem>();
+        var fade = flames.GetComponentInParent<Animations.FadeMaterialAnim>();
+        fade.StartFading(0, 1);
+        Frames(30);
+        fade.ResetAnim();
+        Frames(2);
+        Assert.Equal(1f, flames.main.startColor.color.a);
     }
 
     [Fact]
@@ -424,7 +459,7 @@ public class GameJobTests : GameTest {
         Assert.Equal("10", timer.text);
         Click("Close");
         Assert.Equal(MENU, Now);
-        Assert.True(PluginManager.IsAnyVideoAdAvaileable("GAME"));
+        Assert.True(PluginManager.IsAnyVideoAdAvaileable("GAME") && PluginManager.IsAnyVideoAdAvaileable("MENU"));
 
         Click("Play");
         Speed(1.5f);
@@ -560,8 +595,8 @@ public class GameJobTests : GameTest {
 
     [Fact]
     public void Job17_SafeArea_PhoneWithEarsGetsRemotePaddingsOnceReadyAWrapperAndStretchedBars() {
-        SettingFile("GAME_REMOTE_PARAMS", "GAME_IPHONE_X_HORIZONTAL_PADDING=10;20", "GAME_IPHONE_X_VERTICAL_PADDING=100;50",
-                    "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=2", "GAME_IPHONE_X_ORIENTATIONS=portrait");
+        SettingFile("GAME_REMOTE_PARAMS", "GAME_IPHONE_X_HORIZONTAL_PADDING=10.5;19.5", "GAME_IPHONE_X_VERTICAL_PADDING=100;50",
+                    "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=2.0", "GAME_IPHONE_X_ORIENTATIONS=portrait");
         SetDevice(model: "HUAWEI P20 EML-L29");
         GameScene.Load();
         var scaler = Find<CanvasScaler>("Canvas");
@@ -571,10 +606,13 @@ public class GameJobTests : GameTest {
         Assert.Equal((new Vector2(0, -110), new Vector2(0, 55)), (safe.offsetMax, safe.offsetMin));
         Assert.Equal((new Vector2(0, 110), new Vector2(0, -55)), (bar.offsetMax, bar.offsetMin));
         Assert.Same(safe, Find<Transform>("MenuPanel").parent);
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Frames(1);
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(new Vector2(1080 + 30 * 4, 1920 + 150 * 4), scaler.referenceResolution);
-        Assert.Equal((new Vector2(-20, -100), new Vector2(10, 50)), (safe.offsetMax, safe.offsetMin));
-        Assert.Equal((new Vector2(20, 100), new Vector2(-10, -50)), (bar.offsetMax, bar.offsetMin));
+        Assert.Equal((new Vector2(-19.5f, -100), new Vector2(10.5f, 50)), (safe.offsetMax, safe.offsetMin));
+        Assert.Equal((new Vector2(19.5f, 100), new Vector2(-10.5f, -50)), (bar.offsetMax, bar.offsetMin));
         Assert.Equal((Vector2.one, Vector2.zero), (bar.anchorMax, bar.anchorMin));
         Assert.False(Screen.autorotateToLandscapeLeft || Screen.autorotateToPortraitUpsideDown);
         Assert.Single(Find<Transform>("Canvas").GetComponentsInChildren<RectTransform>(true), t => t.name == "SafeArea");

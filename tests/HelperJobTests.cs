@@ -99,6 +99,7 @@ public class HelperJobTests : GameTest {
         }
         LoadScene("Layout", () => {
             cam = MainCamera(5);
+            cam.transform.position = new Vector3(3, 2, -10);
             cam.gameObject.AddComponent<CameraAspectFitter>();
             square = Obj("Square").AddComponent<Camera>();
             square.orthographicSize = 5;
@@ -122,9 +123,9 @@ public class HelperJobTests : GameTest {
         Assert.Equal(0f, right.transform.position.x);
         Frames(1);
         float halfWidth = cam.orthographicSize * 1080 / 2340;
-        AssertNear(new Vector3(halfWidth - 1, 1, 0), right.transform.position, 0.001f);
-        AssertNear(new Vector3((-halfWidth + 1) / 2, 1, 0), left.transform.position, 0.001f);
-        AssertNear(new Vector3(0, cam.orthographicSize - 0.5f, 0), top.transform.position, 0.001f);
+        AssertNear(new Vector3(3 + halfWidth - 1, 1, 0), right.transform.position, 0.001f);
+        AssertNear(new Vector3((3 - halfWidth + 1) / 2, 1, 0), left.transform.position, 0.001f);
+        AssertNear(new Vector3(0, 2 + cam.orthographicSize - 0.5f, 0), top.transform.position, 0.001f);
     }
 
     [Fact]
@@ -152,7 +153,8 @@ public class HelperJobTests : GameTest {
         image.gameObject.SetActive(true);
         Assert.True(render.isRendering && cam.enabled && image.enabled);
         Assert.Same(cam.targetTexture, image.texture);
-        Assert.Equal(512, cam.targetTexture.width);
+        var first = cam.targetTexture;
+        Assert.Equal(512, first.width);
         render.StartRender(256, 128);
         Assert.Equal(512, cam.targetTexture.width);
 
@@ -163,6 +165,10 @@ public class HelperJobTests : GameTest {
         render.StartRender(256, 128);
         Assert.Equal((256, 128), (cam.targetTexture.width, cam.targetTexture.height));
         Assert.Same(cam.targetTexture, image.texture);
+        var second = cam.targetTexture;
+        UnityEngine.Object.Destroy(render.gameObject);
+        Frames(1);
+        Assert.True(first == null && second == null);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // The rules, branches and error paths the jobs rest on, related cases grouped.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Bindings;
@@ -231,7 +232,10 @@ public class RuleTests : GameTest {
         Assert.True(RemoteParameterBinding.GetRemoteParameter(RemoteKeyName.GAME_ADS_INTERVAL_MENU, true));
         Assert.False(RemoteParameterBinding.GetRemoteParameter(RemoteKeyName.GAME_DEBUG_MODE, false));
         Assert.Equal(7, RemoteParameterBinding.GetRemoteParameter(RemoteKeyName.GAME_BUTTON_BACK_GAMEPLAY, 7));
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Assert.Equal(12.5f, RemoteParameterBinding.GetRemoteParameter(RemoteKeyName.GAME_BUTTON_BACK_GAMEPLAY, 1f));
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(-4, RemoteParameterBinding.GetRemoteParameter(RemoteKeyName.GAME_ADS_INTERVAL_ENDGAME, -4));
         Assert.Equal(0.5f, RemoteParameterBinding.GetRemoteParameter(RemoteKeyName.GAME_ADS_INTERVAL_ENDGAME, 0.5f));
 

@@ -82,6 +82,12 @@ public class RenderToTextureScript : MonoBehaviour {
         }
     }
 
+    private void OnDestroy() {
+        if (previewRender != null) {
+            Destroy(previewRender);
+        }
+    }
+
     /// <summary>
     /// Запуск отрисовки на экран
     /// </summary>
@@ -115,6 +121,8 @@ public class RenderToTextureScript : MonoBehaviour {
             previewRender.height != renderResolution.height ||
             previewRender.antiAliasing != renderResolution.antiAliasing) {
             ///Пересоздаем текстуру
+            // The old texture is destroyed first, so a resize leaves no texture behind.
+            Destroy(previewRender);
             previewRender = new RenderTexture(renderResolution.width,
                                               renderResolution.height, 16);
             previewRender.antiAliasing = renderResolution.antiAliasing;

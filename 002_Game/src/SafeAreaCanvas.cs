@@ -22,6 +22,7 @@ public class SafeAreaCanvas : MonoBehaviour
 
 	private void OnDestroy()
     {
+		SafeAreaController.Instance.SafeAreaInitDoneEvent.RemoveListener(RefreshCanvas);
     }
 
     private void Awake()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Linq;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -340,7 +341,7 @@ public class SafeAreaController : MonoBehaviour
             // default.
             if (paddings.Length == 2) {
                 try {
-                    _iPhoneXHorizontalPadding = new Vector2(float.Parse(paddings[0].Trim()), float.Parse(paddings[1].Trim()));
+                    _iPhoneXHorizontalPadding = new Vector2(float.Parse(paddings[0].Trim(), CultureInfo.InvariantCulture), float.Parse(paddings[1].Trim(), CultureInfo.InvariantCulture));
                     safeAreaResize = true;
                 } catch (System.Exception) {
                     _iPhoneXHorizontalPadding = null;
@@ -355,7 +356,7 @@ public class SafeAreaController : MonoBehaviour
                 try {
                     // float.Parse already permits surrounding whitespace, and a failure resets the
                     // padding to its default.
-                    _iPhoneXVerticalPadding = new Vector2(float.Parse(paddings[0]), float.Parse(paddings[1]));
+                    _iPhoneXVerticalPadding = new Vector2(float.Parse(paddings[0], CultureInfo.InvariantCulture), float.Parse(paddings[1], CultureInfo.InvariantCulture));
                     safeAreaResize = true;
                 } catch (System.Exception) {
                     _iPhoneXVerticalPadding = null;
@@ -366,9 +367,8 @@ public class SafeAreaController : MonoBehaviour
         src = PluginManager.GetParameter(IPHONE_X_DOWN_SCALE_MULTIPLIER_KEY);
 		if (!string.IsNullOrEmpty(src)) {
 			float zoom = 0;
-			// Parsing follows the current culture, so a value such as "0.5" may not parse under
-			// some locales.
-			if (float.TryParse(src, out zoom)) {
+			// Remote values use a dot decimal, whatever the device's locale.
+			if (float.TryParse(src, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out zoom)) {
 				_DownScaleMultiplier = zoom;
                 safeAreaResize = true;
             }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 
 public enum PMGameState {
@@ -83,12 +82,10 @@ public static class PluginManager {
     }
 
     /// <summary>
-    /// An interstitial uses up any cached ad, the variant's own first.
+    /// An interstitial uses up the ad cached for its variant.
     /// </summary>
     public static void ShowCachedAdWithVariant(string variant) {
-        string cached = cachedVariants.Contains(variant) ? variant : cachedVariants.FirstOrDefault();
-        if (cached != null) {
-            cachedVariants.Remove(cached);
+        if (cachedVariants.Remove(variant)) {
             Log("interstitial shown: " + variant);
             EndOfAdEvent?.Invoke();
         }

@@ -82,6 +82,8 @@ namespace UnityEngine {
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
+        /// <summary>The fixed step in unscaled time.</summary>
+        public static float fixedUnscaledDeltaTime => timeScale > 0 ? fixedDeltaTime / timeScale : fixedDeltaTime;
         public static int frameCount { get; private set; }
         static float scale = 1f;
         public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }

@@ -71,6 +71,8 @@ namespace Animations
             {
                 particlesModule[i].startColor = particlesDefCol[i];
             }
+            // Update stops copying the fade into the particles.
+            isAnimating = fadeParticles = false;
         }
 
         private void OnAnimStart()

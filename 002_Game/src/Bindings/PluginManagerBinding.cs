@@ -151,6 +151,7 @@ namespace Bindings
         public void CacheAds()
         {
             PluginManager.CacheAdWithVariant("GAME");
+            PluginManager.CacheAdWithVariant("MENU");
 
             PluginManager.IsAnyVideoAdAvaileable("GAME");
         }

@@ -1,6 +1,7 @@
 namespace Bindings
 {
     using UnityEngine;
+    using System.Globalization;
 
     // Zenmenix game settings binding.
     public class RemoteParameterBinding
@@ -30,12 +31,12 @@ namespace Bindings
         }
 
         /// <summary>
-        /// Parsing uses the current culture, so the decimal separator depends on the device locale.
+        /// Remote values use a dot decimal, whatever the device's locale.
         /// </summary>
         public static float GetRemoteParameter(RemoteKeyName key, float defaultValue)
         {
             float value = defaultValue;
-            if (!float.TryParse(PluginManager.GetParameter(key.ToString()), out value))
+            if (!float.TryParse(PluginManager.GetParameter(key.ToString()), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
             {
                 value = defaultValue;
             }

@@ -67,6 +67,11 @@ namespace Bow
             Hide(true);
         }
 
+        void OnDestroy() {
+            // The material copy made in Awake belongs to this bow alone.
+            Destroy(bowMat);
+        }
+
         internal void SetAlpha(float a) {
             Color c = bowMat.color;
             c.a = a;

@@ -176,6 +176,8 @@ namespace Sound {
 					audioSourceTweeners.Add(null);
 				}
 				if (ind != -1) {
+					// A fade left from the channel's last sound must not drive this one.
+					CleanTween(ind);
 					audioSources[ind].clip = audioClips[(int)sound];
 					audioSources[ind].volume = volume;
 					// The time scale is applied once, at the start. For example, pitch 1 at

@@ -130,8 +130,22 @@ namespace UI
             // the old completion callback firing later.
             CleanTweens();
             IsShowed = status;
-            IsAnimating = true;
             AnimParams animParams = status ? showParams : hideParams;
+            // Jumping instantly to the opposite pose makes the tween always start from the
+            // other end. The recursive call runs before this call's own steps and flips
+            // IsShowed, so IsShowed is set back before they run.
+            if (!now && animParams.alwaysFromBeginning)
+            {
+                if (status)
+                {
+                    Hide(true);
+                }else
+                {
+                    Show(true);
+                }
+                IsShowed = status;
+            }
+            IsAnimating = true;
             SetButtons(status);
             if (status)
             {
@@ -155,19 +169,6 @@ namespace UI
             }
             else
             {
-                // Jumping instantly to the opposite pose makes the tween always start from the
-                // other end; the recursive call flips IsShowed, which is reset by the outer call's
-                // own steps only because it ran before them.
-                if (animParams.alwaysFromBeginning)
-                {
-                    if (status)
-                    {
-                        Hide(true);
-                    }else
-                    {
-                        Show(true);
-                    }
-                }
                 Tweener tweener = rectTrans.DOAnchorPos(animParams.pos,animParams.duration);
                 tweener.SetEase(animParams.posEase).SetDelay(animParams.delay);
                 // Only the position tween carries the end callback, so the panel's duration is

@@ -69,9 +69,9 @@ namespace Utils {
                     edge = new Vector3(Screen.width, 0, 0);
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
                     // Half the collider width keeps the object's side, not its pivot, on the edge.
-                    // Example: camera at x 3 with the right edge at 11.89 and a collider 2 wide
-                    // gives 11.89 - 1 - 3 = 7.89.
-                    tmpWorldPos.x -= baseCollider.bounds.size.x * .5f + camTrans.position.x;
+                    // The edge point already includes the camera's position. Example: camera at x 3
+                    // with the right edge at 11.89 and a collider 2 wide gives 11.89 - 1 = 10.89.
+                    tmpWorldPos.x -= baseCollider.bounds.size.x * .5f;
                     // Only x moves. y and z keep the start values.
                     tmpWorldPos.y = originPos.y;
                     tmpWorldPos.z = originPos.z;
@@ -85,7 +85,7 @@ namespace Utils {
                     edge = new Vector3(0, Screen.height, 0);
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
                     tmpWorldPos.x = originPos.x;
-                    tmpWorldPos.y -= baseCollider.bounds.size.y * .5f + camTrans.position.y;
+                    tmpWorldPos.y -= baseCollider.bounds.size.y * .5f;
                     tmpWorldPos.z = originPos.z;
 
                     ///Линейно интерполируем позицию
@@ -97,7 +97,7 @@ namespace Utils {
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
                     // On the left edge, half the width is added, so the object sits inside the
                     // screen.
-                    tmpWorldPos.x += baseCollider.bounds.size.x * .5f - camTrans.position.x;
+                    tmpWorldPos.x += baseCollider.bounds.size.x * .5f;
                     tmpWorldPos.y = originPos.y;
                     tmpWorldPos.z = originPos.z;
 
@@ -109,7 +109,7 @@ namespace Utils {
                     edge = new Vector3(0, 0, 0);
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
                     tmpWorldPos.x = originPos.x;
-                    tmpWorldPos.y += baseCollider.bounds.size.y * .5f - camTrans.position.y;
+                    tmpWorldPos.y += baseCollider.bounds.size.y * .5f;
                     tmpWorldPos.z = originPos.z;
 
                     ///Линейно интерполируем позицию
@@ -120,8 +120,8 @@ namespace Utils {
                     edge = new Vector3(Screen.width, 0, 0);
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
                     // Corners offset both axes by half the collider size and lerp both.
-                    tmpWorldPos.x -= baseCollider.bounds.size.x * .5f + camTrans.position.x;
-                    tmpWorldPos.y += baseCollider.bounds.size.y * .5f - camTrans.position.y;
+                    tmpWorldPos.x -= baseCollider.bounds.size.x * .5f;
+                    tmpWorldPos.y += baseCollider.bounds.size.y * .5f;
                     tmpWorldPos.z = originPos.z;
 
                     ///Линейно интерполируем позицию
@@ -133,8 +133,8 @@ namespace Utils {
                 case ScreenEdge.LeftBottom:
                     edge = new Vector3(0, 0, 0);
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
-                    tmpWorldPos.x += baseCollider.bounds.size.x * .5f - camTrans.position.x;
-                    tmpWorldPos.y += baseCollider.bounds.size.y * .5f - camTrans.position.y;
+                    tmpWorldPos.x += baseCollider.bounds.size.x * .5f;
+                    tmpWorldPos.y += baseCollider.bounds.size.y * .5f;
                     tmpWorldPos.z = originPos.z;
 
                     ///Линейно интерполируем позицию
@@ -146,8 +146,8 @@ namespace Utils {
                 case ScreenEdge.TopLeft:
                     edge = new Vector3(0, Screen.height, 0);
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
-                    tmpWorldPos.x += baseCollider.bounds.size.x * .5f - camTrans.position.x;
-                    tmpWorldPos.y -= baseCollider.bounds.size.y * .5f + camTrans.position.y;
+                    tmpWorldPos.x += baseCollider.bounds.size.x * .5f;
+                    tmpWorldPos.y -= baseCollider.bounds.size.y * .5f;
                     tmpWorldPos.z = originPos.z;
 
                     ///Линейно интерполируем позицию
@@ -160,8 +160,8 @@ namespace Utils {
                 case ScreenEdge.TopRight:
                     edge = new Vector3(Screen.width, Screen.height, 0);
                     tmpWorldPos = camera.ScreenToWorldPoint(edge);
-                    tmpWorldPos.x -= baseCollider.bounds.size.x * .5f + camTrans.position.x;
-                    tmpWorldPos.y -= baseCollider.bounds.size.y * .5f + camTrans.position.y;
+                    tmpWorldPos.x -= baseCollider.bounds.size.x * .5f;
+                    tmpWorldPos.y -= baseCollider.bounds.size.y * .5f;
                     tmpWorldPos.z = originPos.z;
 
                     ///Линейно интерполируем позицию

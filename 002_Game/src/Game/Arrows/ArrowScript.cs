@@ -205,7 +205,7 @@ namespace Game.Arrows
                 case ArrowStateEnum.Shoted:
                     // Flight ignores physics velocity and time scale. It moves along local up at
                     // arrowSpeed units per real second.
-                    Trans.Translate(0, 1 * shotParams.arrowSpeed * Time.unscaledDeltaTime, 0, Space.Self);
+                    Trans.Translate(0, 1 * shotParams.arrowSpeed * Time.fixedUnscaledDeltaTime, 0, Space.Self);
                     break;
             }
         }
@@ -300,6 +300,12 @@ namespace Game.Arrows
             else if (layer == LayerMask.NameToLayer("Obstacle"))
             {
                 ObstacleScript obstacle = collider.GetComponentInParent<ObstacleScript>();
+                // Without an obstacle that can be hit, neither a loaded nor a flying arrow does
+                // anything here.
+                if (!obstacle || !obstacle.CanHit)
+                {
+                    return;
+                }
                 // Only if it can be hit and it is loaded.
                 if (this.ArrowState == ArrowStateEnum.Loaded && obstacle && obstacle.CanHit)
                 {

@@ -19,9 +19,9 @@ namespace UI.Buttons
             // is hiding.
             if (!button.enabled || !button.interactable)
                 return;
-            // GetKey is true every frame the key is held, so holding Escape invokes onClick
-            // repeatedly.
-            if (Input.GetKey(KeyCode.Escape))
+            // GetKeyDown is true only on the frame the key goes down, so holding Escape invokes
+            // onClick once.
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 button.onClick.Invoke();
             }
