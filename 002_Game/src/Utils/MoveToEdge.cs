@@ -34,7 +34,6 @@ namespace Utils {
         [SerializeField] private float        percentToMove_0_1 = 1;
 
         private Transform trans;
-        private Transform camTrans;
         private Collider  baseCollider;
 
         private Vector3 tmpWorldPos;
@@ -49,7 +48,6 @@ namespace Utils {
                 camera = Camera.main;
             }
 
-            camTrans = camera.transform;
             trans = transform;
             originPos = trans.position;
             baseCollider = GetComponent<Collider>();

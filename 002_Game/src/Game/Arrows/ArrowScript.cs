@@ -306,8 +306,8 @@ namespace Game.Arrows
                 {
                     return;
                 }
-                // Only if it can be hit and it is loaded.
-                if (this.ArrowState == ArrowStateEnum.Loaded && obstacle && obstacle.CanHit)
+                // Only if it is loaded; the check above has already made sure it can be hit.
+                if (this.ArrowState == ArrowStateEnum.Loaded)
                 {
                     switch (this.ArrowType)
                     {
