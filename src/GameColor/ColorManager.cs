@@ -60,7 +60,7 @@ namespace GameColor
 
         void Awake() {
             // The singleton instance is set in Awake so other scripts can reach it before Start.
-            MonoBehaviourSingleton<ColorManager>.instance = this;
+            instance = this;
             backgroundMaterialsDefColors = new List<Color>();
             foreach (Material mat in backgroundMaterials) {
                 backgroundMaterialsDefColors.Add(mat.color);

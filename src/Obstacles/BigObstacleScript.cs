@@ -47,7 +47,7 @@ namespace Obstacles
 			GuiSoundManager.Instance.PlaySound(GuiSoundTypeEnum.SlowmoStart);
 
 			Trans.DOScale(new Vector3(4f, 4f, 4f), 0.8f).SetEase(Ease.InSine);
-			Trans.DOScale(MonoBehaviourSingleton<ObstacleController>.Instance.BigObstacleScale, 0.2f)
+			Trans.DOScale(ObstacleController.Instance.BigObstacleScale, 0.2f)
 				.SetEase(Ease.InOutSine)
 				.SetDelay(0.8f)
 				.OnComplete(BigScaleAnimEnd);
@@ -109,13 +109,13 @@ namespace Obstacles
 			if (usedEnergy < obstacleEnergy)
 			{
 
-				MonoBehaviourSingleton<ParticleController>.Instance.PlayBigHitParticles(position, norm, ObstacleColor);
+				ParticleController.Instance.PlayBigHitParticles(position, norm, ObstacleColor);
 				// The x push is boosted 3 to 5 times and the contact z is randomised within ±1.5,
 				// so hits spin it differently. Acceleration mode ignores mass.
 				norm.x *= UnityEngine.Random.Range(3f, 5f);
 				position.z = UnityEngine.Random.Range(-1.5f, 1.5f);
 
-				Rigid.AddForceAtPosition(norm * (MonoBehaviourSingleton<ObstacleController>.Instance.hittedForce * forceMultieplier), position, ForceMode.Acceleration);
+				Rigid.AddForceAtPosition(norm * (ObstacleController.Instance.hittedForce * forceMultieplier), position, ForceMode.Acceleration);
 			}
 		}
 

@@ -205,8 +205,8 @@ namespace Obstacles {
             waveIndex = 0;
             // Level params and colours are read here, so spawning before the game has started
             // would use stale or empty values.
-            levelParams = MonoBehaviourSingleton<Game.LevelController.LevelController>.instance.CurrentLevelParams;
-            levelColors = MonoBehaviourSingleton<GameColor.ColorManager>.instance.CurrentColors;
+            levelParams = Game.LevelController.LevelController.instance.CurrentLevelParams;
+            levelColors = GameColor.ColorManager.instance.CurrentColors;
             isStarted = true;
             checkLevelEnd = false;
             waitForGameOver = false;
@@ -548,7 +548,7 @@ namespace Obstacles {
                     item.UpdatePos(levelParams.obstacleSpeed);
                 }
 
-                MonoBehaviourSingleton<RedIndicator>.Instance.CheckStatus(itemsOnGame);
+                RedIndicator.Instance.CheckStatus(itemsOnGame);
             }
         }
     }
