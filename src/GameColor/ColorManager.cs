@@ -51,7 +51,7 @@ namespace GameColor
 
         public ColorParams GetColorForLevel(int level) {
             // Palette index wraps: with 3 palettes, level 17 gives 17/5 = 3, then 3 % 3 = 0.
-            return colors[(level / 5) % colors.Count];
+            return colors[(level / LevelController.ChangeColorsOnEveryLevel) % colors.Count];
         }
 
         void OnDestroy() {
@@ -107,7 +107,7 @@ namespace GameColor
         }
 
         bool RefreshCurrentColors(int level) {
-            int newColorsID = level / 5;
+            int newColorsID = level / LevelController.ChangeColorsOnEveryLevel;
             // Returns true only when the palette block changes, so most level-ups start no tween.
             if (currentColorsID != newColorsID) {
                 currentColorsID = newColorsID;

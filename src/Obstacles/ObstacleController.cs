@@ -137,8 +137,8 @@ namespace Obstacles {
         /// </summary>
         public Vector2 CustomGameplayHorizontalBounds(int fromIndex, int toIndex) {
             Vector2 bounds = new Vector2(leftUpPos.position.x, leftUpPos.position.x);
-            fromIndex = Mathf.Clamp(fromIndex, 0, 5);
-            toIndex = Mathf.Clamp(toIndex, 0, 5);
+            fromIndex = Mathf.Clamp(fromIndex, 0, MaxObstaclesPerRow - 1);
+            toIndex = Mathf.Clamp(toIndex, 0, MaxObstaclesPerRow - 1);
             if (fromIndex <= toIndex) {
                 bounds.x += offset * fromIndex;
                 bounds.y += offset * toIndex;

@@ -50,24 +50,24 @@ namespace Quality
 		{
 			get
 			{
-				int quality = 3;
+				int quality = (int)QualityType.ULTRA;
 				// Memory is in MB. Up to 1024 gives LOW, up to 1536 MEDIUM, up to 2048 HIGH, and
 				// anything more ULTRA. For example, 1800 MB gives 2.
 				if (SystemInfo.systemMemorySize <= 1024)
 				{
-					quality = 0;
+					quality = (int)QualityType.LOW;
 				}
 				else if (SystemInfo.systemMemorySize <= 1536)
 				{
-					quality = 1;
+					quality = (int)QualityType.MEDIUM;
 				}
 				else if (SystemInfo.systemMemorySize <= 2048)
 				{
-					quality = 2;
+					quality = (int)QualityType.HIGH;
 				}
 				else
 				{
-					quality = 3;
+					quality = (int)QualityType.ULTRA;
 				}
 				return quality;
 			}

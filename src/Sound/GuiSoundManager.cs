@@ -58,7 +58,7 @@ namespace Sound {
 			// Each clip is loaded from Resources/Sounds/GUI under the name of the enum value with
 			// the same index, so values 0 to 37 must match the file names. A missing file leaves a
 			// null clip.
-			audioClips = new AudioClip[38];
+			audioClips = new AudioClip[(int)GuiSoundTypeEnum.LENGTH];
 			for (int i = 0; i < audioClips.Length; i++) {
 				audioClips[i] = Resources.Load("Sounds/GUI/" + ((GuiSoundTypeEnum)i).ToString()) as AudioClip;
 			}
@@ -67,7 +67,7 @@ namespace Sound {
 			musicAudioSource.loop = true;
 			// The enum value at index 0 is the looping music track and is never played through the
 			// pool.
-			musicAudioSource.clip = audioClips[0];
+			musicAudioSource.clip = audioClips[(int)GuiSoundTypeEnum.Music];
 
 			audioSources = new List<AudioSource>(audioSourcesCount);
 			audioSourceTweeners = new List<Tweener>(audioSourcesCount);
