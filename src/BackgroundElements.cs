@@ -40,8 +40,8 @@ public class BackgroundElements : MonoBehaviour {
 
         trans = transform;
 
-        for (int i = trans.childCount, j = 0; j < i; j++) {
-            unusedObject.Add(new AnimElement(trans.GetChild(j)));
+        for (int i = 0; i < trans.childCount; i++) {
+            unusedObject.Add(new AnimElement(trans.GetChild(i)));
         }
 
         LevelController.Instance.OnLevelParamsChangedEvent += LevelParamsChanged;

@@ -40,8 +40,7 @@ public class ObjectPoolHelper<T> where T : MonoBehaviour {
         poolItems = new List<T>();
         poolItems.Add(item);
         for (int i = 1; i < count; i++) {
-            T itemNow = Object.Instantiate(item.gameObject).GetComponent<T>();
-            poolItems.Add(itemNow);
+            poolItems.Add(Object.Instantiate(item.gameObject).GetComponent<T>());
         }
     }
 
@@ -73,15 +72,15 @@ public class ObjectPoolHelper<T> where T : MonoBehaviour {
         if (instantiateOnEmpty && poolItems.Count ==
             0 && takenItems.Count > 0) {
             //Создаем новый екземпляр
-            T item = Object.Instantiate(takenItems[0].gameObject).GetComponent<T>();
+            T clone = Object.Instantiate(takenItems[0].gameObject).GetComponent<T>();
             // The clone goes into poolItems, so the lines below hand it out at once.
-            AddItem(item);
+            AddItem(clone);
         }
 
-        T item1 = poolItems[0];
-        takenItems.Add(item1);
-        poolItems.Remove(item1);
-        return item1;
+        T item = poolItems[0];
+        takenItems.Add(item);
+        poolItems.Remove(item);
+        return item;
     }
 
     public void AddItem(T obj) {

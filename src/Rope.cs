@@ -13,15 +13,15 @@ public class Rope : MonoBehaviour {
     private Vector3[] ropeDefPos;
 
     private void Awake() {
-        lastItemPos = lastItem.transform.localPosition;
+        lastItemPos = lastItem.localPosition;
 
-        int i = transform.childCount;
+        int childCount = transform.childCount;
 
         // Child 0 is skipped, so arrays hold childCount - 1 links; needs at least two children.
-        ropeRigid = new Rigidbody[i - 1];
-        ropeDefPos = new Vector3[i - 1];
+        ropeRigid = new Rigidbody[childCount - 1];
+        ropeDefPos = new Vector3[childCount - 1];
 
-        for (int j = 1; j < i; j++) {
+        for (int j = 1; j < childCount; j++) {
             Transform ropeLink = transform.GetChild(j);
 
             ropeRigid[j - 1] = ropeLink.GetComponent<Rigidbody>();

@@ -85,15 +85,14 @@ public class SafeAreaCanvas : MonoBehaviour
                 var childTransforms = new Transform[canvasTransform.childCount];
                 for (int i = 0; i < childTransforms.Length; i++)
 				{
-					childTransforms[i] = canvasTransform.GetChild(i).GetComponent<Transform>();
+					childTransforms[i] = canvasTransform.GetChild(i);
                 }
                 
-                var obj = new GameObject("SafeArea");
-				safeAreaGameObject = obj;
+                safeAreaGameObject = new GameObject("SafeArea");
                 safeAreaGameObject.transform.SetParent(canvasTransform);
                 safeAreaGameObject.transform.localScale = Vector3.one;
                 safeAreaGameObject.transform.localPosition = Vector2.zero;
-                safeAreaRect = obj.AddComponent<RectTransform>();
+                safeAreaRect = safeAreaGameObject.AddComponent<RectTransform>();
                 safeAreaRect.anchorMax = Vector2.one;
                 safeAreaRect.anchorMin = Vector2.zero;
                 safeAreaRect.offsetMin = Vector2.zero;

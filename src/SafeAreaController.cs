@@ -39,9 +39,9 @@ public class SafeAreaController : MonoBehaviour
 			// it never exceeds 1 and ignores orientation.
 			if (aspectRation < 0) {
 				if (Screen.width < Screen.height) {
-					aspectRation = (float)Screen.width / (float)Screen.height;
+					aspectRation = (float)Screen.width / Screen.height;
 				} else {
-					aspectRation = (float)Screen.height / (float)Screen.width;
+					aspectRation = (float)Screen.height / Screen.width;
 				}
 			}
 			return aspectRation;
@@ -305,8 +305,7 @@ public class SafeAreaController : MonoBehaviour
 		// Parameters are applied once; later ready events are ignored.
 		PluginManager.PluginManagerIsReadyEvent -= Init;
 
-		string src = string.Empty;
-		src = PluginManager.GetParameter(IPHONE_X_ORIENTATIONS);
+		string src = PluginManager.GetParameter(IPHONE_X_ORIENTATIONS);
 		if (!string.IsNullOrEmpty(src)) {
 			List<string> list = new List<string>();
 			string[] arr = src.Split(splitChars);

@@ -380,12 +380,12 @@ namespace Bow {
         }
 
         void OnPowerUpCounterChangedEvent() {
-            int e, f;
-            ArrowTypeCounts(out e, out f);
+            int electroCount, fireCount;
+            ArrowTypeCounts(out electroCount, out fireCount);
             // The event is static, so the counts go to all listeners whatever instance raised
             // them.
             if (PowerUpCounterChangedEvent != null) {
-                PowerUpCounterChangedEvent(trippleArrowCount, e, f);
+                PowerUpCounterChangedEvent(trippleArrowCount, electroCount, fireCount);
             }
         }
     }

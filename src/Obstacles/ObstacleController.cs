@@ -462,12 +462,12 @@ namespace Obstacles {
             // Counts what still blocks the level end: every non-powerup obstacle, good powerups,
             // and other powerups on boss levels while above y 0.5.
             obstaclesCountOnGame = 0;
-            foreach (var obstacles in itemsOnGame) {
-                if (obstacles.IsPowerup) {
-                    if (goodPowerups.Contains(obstacles.PowerupType)) {
+            foreach (var obstacle in itemsOnGame) {
+                if (obstacle.IsPowerup) {
+                    if (goodPowerups.Contains(obstacle.PowerupType)) {
                         obstaclesCountOnGame++;
                     } else {
-                        if (canSpawnBigObstacle && obstacles.Trans.position.y > 0.5f) {
+                        if (canSpawnBigObstacle && obstacle.Trans.position.y > 0.5f) {
                             obstaclesCountOnGame++;
                         }
                     }

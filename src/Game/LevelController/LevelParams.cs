@@ -56,8 +56,7 @@ namespace Game.LevelController
 
 			availableObstacles = ObstacleController.Instance.AvailableObstacles;
 
-			float levelt = 0f;
-			int wavesCount = 0;
+			float wavesTime = 0f;
 			int powerUpDelay = 0;
 			int sameCountDelay = 0;
 			Powerups.PowerupEnumType lastPowerupType = Powerups.PowerupEnumType.None;
@@ -76,7 +75,7 @@ namespace Game.LevelController
 			
 			// One wave per spawnOnDist of level time, e.g. time 30 and distance 2 give 15 waves. A
 			// distance of 0 or less never ends the loop.
-			while (levelt < levelTime)
+			while (wavesTime < levelTime)
 			{
 				obstacles.Clear();
 				int obstaclesCount = Random.Range(spawnObstaclesPerRow.min, spawnObstaclesPerRow.max + 1);
@@ -185,8 +184,7 @@ namespace Game.LevelController
 
 				listOfObstaclesPerRow.Add(new List<ObstacleTypeEnum>(obstacles));
 
-				levelt += spawnOnDist;
-				wavesCount++;
+				wavesTime += spawnOnDist;
 			}
 
 			ObstacleWavesCount = listOfObstaclesPerRow.Count;

@@ -74,7 +74,7 @@ namespace UI.Panels
             {
                 // The first unlocking entry wins; if none unlocks, powerup stays None and shows
                 // only if a popup is configured for None.
-                if (powerUpParams.IsUnlockedNow((lvl)))
+                if (powerUpParams.IsUnlockedNow(lvl))
                 {
                     powerup = powerUpParams.powerupType;
                     break;
