@@ -1,4 +1,4 @@
-// Jobs 20-26: the scene helpers, each run by the stand-in's player loop in a short scene of its own.
+// The scene helpers, each run by the stand-in's player loop in a short scene of its own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +14,7 @@ public class Marker : MonoBehaviour { }
 public class SceneSingleton : MonoBehaviourSingleton<SceneSingleton> { }
 public class PlainSingleton : Singleton<PlainSingleton> { }
 
-public class HelperJobTests : GameTest {
+public class SceneHelperTests : GameTest {
     static GameObject Obj(string name, Transform parent = null, float x = 0, float y = 0, float z = 0) {
         var go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
@@ -31,7 +31,7 @@ public class HelperJobTests : GameTest {
     }
 
     [Fact]
-    public void Job20_ShakeAndAlphaPulse_ShakeEndsAtHomeLoopKeepsGoingPulseFadesAndRestores() {
+    public void ShakeAndAlphaPulse_ShakeEndsAtHomeLoopKeepsGoingPulseFadesAndRestores() {
         ShakeAnim once = null, looped = null;
         AlphaPulseAnim pulse = null;
         Text label = null;
@@ -85,7 +85,7 @@ public class HelperJobTests : GameTest {
     }
 
     [Fact]
-    public void Job21_CameraAndLayoutHelpers_FitTallScreenMoveToEdgesAndActivateByPlatform() {
+    public void CameraAndLayoutHelpers_FitTallScreenMoveToEdgesAndActivateByPlatform() {
         SetScreen(1080, 2340);
         Camera cam = null, square = null;
         GameObject right = null, left = null, top = null, iosOnly = null, android = null;
@@ -129,7 +129,7 @@ public class HelperJobTests : GameTest {
     }
 
     [Fact]
-    public void Job22_RenderCameraIntoUiImages_RendersWhileEnabledAndResizesOnlyWhenStopped() {
+    public void RenderCameraIntoUiImages_RendersWhileEnabledAndResizesOnlyWhenStopped() {
         Camera cam = null;
         RawImage image = null;
         RenderToTextureScript render = null;
@@ -172,7 +172,7 @@ public class HelperJobTests : GameTest {
     }
 
     [Fact]
-    public void Job23_Rope_FallsWhenEnabledAndReturnsToItsPoseWhenDisabled() {
+    public void Rope_FallsWhenEnabledAndReturnsToItsPoseWhenDisabled() {
         Transform rope = null, last = null;
         Rigidbody[] links = new Rigidbody[2];
         LoadScene("Rope", () => {
@@ -204,7 +204,7 @@ public class HelperJobTests : GameTest {
     }
 
     [Fact]
-    public void Job24_TimedSelfDestroyAndParticleGradients_DestroyAfterScaledTimeAndApplyGradients() {
+    public void TimedSelfDestroyAndParticleGradients_DestroyAfterScaledTimeAndApplyGradients() {
         destroyMe timed = null;
         ParticleSystem sparks = null;
         var gradient = new Gradient();
@@ -228,7 +228,7 @@ public class HelperJobTests : GameTest {
     }
 
     [Fact]
-    public void Job25_ObjectUtilities_PoolSortLayersScenesRaycastAndSingletons() {
+    public void ObjectUtilities_PoolSortLayersScenesRaycastAndSingletons() {
         Marker item = null, hidden = null, first = null;
         SceneSingleton one = null, two = null;
         GameObject root = null;
@@ -286,7 +286,7 @@ public class HelperJobTests : GameTest {
     }
 
     [Fact]
-    public void Job26_TweenDemos_CubesYoyoTwoUnitsAndSequenceMovesRollsSquashesAndComesBack() {
+    public void TweenDemos_CubesYoyoTwoUnitsAndSequenceMovesRollsSquashesAndComesBack() {
         Transform a = null, b = null, t = null;
         LoadScene("Tweens", () => {
             var basics = Obj("Basics").AddComponent<Basics>();

@@ -1,4 +1,4 @@
-// Jobs 1-19: the game as a player meets it, in the scene example/ builds, driven by frames and input.
+// The game as a player meets it, in the scene example/ builds, driven by frames and input.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,7 +20,7 @@ using UnityEngine.UI;
 using Xunit;
 using Sdk = TapjoyUnity.Internal.UnityCompat.UnityDependency;
 
-public class GameJobTests : GameTest {
+public class GameplayTests : GameTest {
 
     static float Angle(Vector3 a, Vector3 b) {
         a = a.normalized; b = b.normalized;
@@ -28,7 +28,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job01_GameFlow_PlayEscapeLossRestartAndCloseMoveStatesAndPanels() {
+    public void GameFlow_PlayEscapeLossRestartAndCloseMoveStatesAndPanels() {
         LoadGame();
         var popup = new GameObject("Popup");
         popup.AddComponent<RectTransform>();
@@ -82,7 +82,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job02_LevelsAndProgress_ClearedLevelFillsTheBarIsSavedAndReadBackOnTheNextRun() {
+    public void LevelsAndProgress_ClearedLevelFillsTheBarIsSavedAndReadBackOnTheNextRun() {
         string prefs = SettingFile("GAME_PREFS_FILE");
         LoadGame();
         Assert.Equal("1", TextOf("LevelTitle"));
@@ -105,7 +105,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job03_LevelTuningCalls_Level100ValuesFromStepsAndStepsBackFromLevel100() {
+    public void LevelTuningCalls_Level100ValuesFromStepsAndStepsBackFromLevel100() {
         LoadGame();
         var target = Get<LevelParamsConfig>(Levels, "paramsForLevel100");
         target.levelTime = 306;
@@ -125,7 +125,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job04_Obstacles_GlideInOnTheGridFallBounceWarnAndEndTheLevelAfterTheLastOne() {
+    public void Obstacles_GlideInOnTheGridFallBounceWarnAndEndTheLevelAfterTheLastOne() {
         LoadGame();
         Click("Play");
         Tap();
@@ -169,7 +169,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job05_BowAimingAndShooting_TutorialShootsOnEarlyLevelsTensionFromDragAimAndFingerLines() {
+    public void BowAimingAndShooting_TutorialShootsOnEarlyLevelsTensionFromDragAimAndFingerLines() {
         LoadGameAt(2);
         Click("Play");
         var bow = BowController.Instance;
@@ -224,7 +224,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job06_ArrowsAndHits_HookOnTheWayTopWallReturnsSideWallSticksAndFadesObstacleCatchesListenersHear() {
+    public void ArrowsAndHits_HookOnTheWayTopWallReturnsSideWallSticksAndFadesObstacleCatchesListenersHear() {
         PlayWaves(new[] { Kind.Cube }, new[] { Kind.Wall, Kind.Heart });
         Speed(0.5f);
         var receiver = new GameObject("Receiver").AddComponent<ArrowHitEventReceiver>();
@@ -287,7 +287,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job07_PowerUps_StarSlowsTimeTripleArrowsChargeAndABombBlastsItsNeighbours() {
+    public void PowerUps_StarSlowsTimeTripleArrowsChargeAndABombBlastsItsNeighbours() {
         PlayWaves(new[] { Kind.Star, Kind.Cube }, new[] { Kind.Arrows },
                   new[] { Kind.Bomb, Kind.Cube, Kind.Heart, Kind.Triangle, Kind.Cross, Kind.Apple });
         var counters = (triple: 0, electro: 0, fire: 0);
@@ -322,7 +322,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job08_ComboPitch_DestroysInARowRaiseTheSmashPitchAPlainWallShotBreaksItANewGameResetsIt() {
+    public void ComboPitch_DestroysInARowRaiseTheSmashPitchAPlainWallShotBreaksItANewGameResetsIt() {
         PlayWaves(new[] { Kind.Cube }, new[] { Kind.Heart }, new[] { Kind.Triangle });
         var channels = GuiSoundManager.Instance.GetComponentsInChildren<AudioSource>();
         var lost = 0;
@@ -343,7 +343,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job09_SoundAndMusic_MusicLoopsButtonsClickSwitchesAreSavedAndRestored() {
+    public void SoundAndMusic_MusicLoopsButtonsClickSwitchesAreSavedAndRestored() {
         string prefs = SettingFile("GAME_PREFS_FILE");
         LoadGame();
         var sound = GuiSoundManager.Instance;
@@ -382,7 +382,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job10_ColourPalettes_PaletteChangesEveryFiveLevelsWithATweenObstaclesAndUiFollow() {
+    public void ColourPalettes_PaletteChangesEveryFiveLevelsWithATweenObstaclesAndUiFollow() {
         LoadGameAt(4);
         Frames(1);
         var manager = GameColor.ColorManager.Instance;
@@ -414,7 +414,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job11_QualityLevel_DefaultFromMemoryButtonStepsDownWithWrapObjectsAndParticlesFollow() {
+    public void QualityLevel_DefaultFromMemoryButtonStepsDownWithWrapObjectsAndParticlesFollow() {
         SetDevice(name: "Tablet", memoryMb: 1500);
         LoadGame();
         var title = Find<Text>("QualityName");
@@ -435,7 +435,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job12_AdsAndRescueVideo_StateReportedNoVideoPopupRestartsTheCountVideoContinuesTheLevel() {
+    public void AdsAndRescueVideo_StateReportedNoVideoPopupRestartsTheCountVideoContinuesTheLevel() {
         LoadGameAt(3);
         Click("Play");
         Assert.Equal(PMGameState.Game, PluginManager.GameState);
@@ -476,7 +476,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job13_RemoteSwitches_BackButtonHidesItselfWhenItsRemoteFlagIsFalse() {
+    public void RemoteSwitches_BackButtonHidesItselfWhenItsRemoteFlagIsFalse() {
         SettingFile("GAME_REMOTE_PARAMS", "GAME_BUTTON_BACK_GAMEPLAY=false");
         LoadGame();
         Click("Play");
@@ -496,7 +496,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job14_RemindersAndPush_PauseSchedulesTwoRemindersResumeClearsAndTheFirstClearedLevelRegistersPush() {
+    public void RemindersAndPush_PauseSchedulesTwoRemindersResumeClearsAndTheFirstClearedLevelRegistersPush() {
         LoadGame();
         var reminders = PluginManager.ScheduledNotifications;
         SetApplicationPaused(true);
@@ -524,7 +524,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job15_DebugTestPanel_UnbrokenHoldOpensItWithTheRemoteFlagAndItsButtonsPickLevels() {
+    public void DebugTestPanel_UnbrokenHoldOpensItWithTheRemoteFlagAndItsButtonsPickLevels() {
         SettingFile("GAME_REMOTE_PARAMS", "GAME_DEBUG_MODE=true");
         LoadGame();
         var panel = GameScene.Panels.Single(p => p.name == "TestPanel");
@@ -569,7 +569,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job16_PowerupUnlockPopup_AfterTheFirstFinishedGameAnUnlockingLevelShowsTitleMessageAndPreview() {
+    public void PowerupUnlockPopup_AfterTheFirstFinishedGameAnUnlockingLevelShowsTitleMessageAndPreview() {
         LoadGame();
         var popup = Find<UI.Panels.PowerupInfoPopup>("PowerupInfoPopup");
         var preview = Find<RenderToTextureScript>("Preview");
@@ -594,7 +594,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job17_SafeArea_PhoneWithEarsGetsRemotePaddingsOnceReadyAWrapperAndStretchedBars() {
+    public void SafeArea_PhoneWithEarsGetsRemotePaddingsOnceReadyAWrapperAndStretchedBars() {
         SettingFile("GAME_REMOTE_PARAMS", "GAME_IPHONE_X_HORIZONTAL_PADDING=10.5;19.5", "GAME_IPHONE_X_VERTICAL_PADDING=100;50",
                     "GAME_IPHONE_X_DOWN_SCALE_MULTIPLIER=2.0", "GAME_IPHONE_X_ORIENTATIONS=portrait");
         SetDevice(model: "HUAWEI P20 EML-L29");
@@ -627,7 +627,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job18_BackgroundDrift_PrewarmedOnTheFirstLevelParamsThenDriftSpinAndRecycle() {
+    public void BackgroundDrift_PrewarmedOnTheFirstLevelParamsThenDriftSpinAndRecycle() {
         GameScene.Load();
         var drift = Find<Transform>("BackgroundElements").GetComponent<BackgroundElements>();
         var elements = Enumerable.Range(0, drift.transform.childCount).Select(i => drift.transform.GetChild(i)).ToList();
@@ -656,7 +656,7 @@ public class GameJobTests : GameTest {
     }
 
     [Fact]
-    public void Job19_TapjoySceneHooks_OncePerRunSceneEventsReachTheSdkWithWrappedScenes() {
+    public void TapjoySceneHooks_OncePerRunSceneEventsReachTheSdkWithWrappedScenes() {
         LoadGame();
         var scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
         Assert.True(TapjoyUnity.Internal.UnityCompat.ApiBindingAndroid.Installed);
