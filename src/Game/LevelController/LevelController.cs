@@ -150,7 +150,7 @@ namespace Game.LevelController
                 DestroyedObstaclesCount++;
                 // Power-ups are left out of both counts. If ObstaclesCount is 0 the float division
                 // gives infinity or NaN rather than throwing.
-                OnLevelProgressEvent?.Invoke(((float)DestroyedObstaclesCount / ObstaclesCount));
+                OnLevelProgressEvent?.Invoke((float)DestroyedObstaclesCount / ObstaclesCount);
             }
         }
 
